@@ -1,0 +1,882 @@
+using Agilent.Vee.InstrumentSampleFinder;
+using Agilent.Vee.Services;
+using System;
+using System.Globalization;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+using System.Security;
+using Agilent.Vee.Ide.Dialogs;
+using Agilent.Vee.ProcessStatistics;
+using Agilent.Vee.Ide.Services;
+using Agilent.Vee.Ide.ToolWindows;
+using Agilent.Vee.ObjectModel;
+using Agilent.Vee.ObjectProperties;
+
+internal partial class Module1
+{
+	internal unsafe static sbyte* InstrSampleXmlInfoLogicalInstrumentName(void* instrSampleXmlInfo)
+	{
+		string text;
+		InstrSampleXmlInfo instrSampleXmlInfo2;
+		IntPtr hGlobalAnsi;
+		if (instrSampleXmlInfo == null)
+		{
+			throw new ArgumentNullException("instrSampleXmlInfo");
+		}
+		object target = ((GCHandle)(IntPtr)instrSampleXmlInfo).Target;
+		if (target == null)
+		{
+			throw new ArgumentNullException("info");
+		}
+		instrSampleXmlInfo2 = (InstrSampleXmlInfo)target;
+		if (instrSampleXmlInfo2 == null)
+		{
+			throw new ArgumentNullException("info");
+		}
+		text = instrSampleXmlInfo2.LogicalInstrName;
+		if (text == null || text.Length == 0)
+		{
+			throw new ArgumentNullException("info logicalInstrName null");
+		}
+		hGlobalAnsi = Marshal.StringToHGlobalAnsi(text);
+		sbyte* pointer = (sbyte*)hGlobalAnsi.ToPointer();
+		return pointer;
+	}
+
+	internal unsafe static void ReleaseStringToHGlobalAnsiPointer(sbyte* ptr)
+	{
+		if (ptr == null)
+		{
+			throw new ArgumentNullException("voidPtr");
+		}
+		IntPtr ptr2 = new IntPtr((void*)ptr);
+		Marshal.FreeHGlobal(ptr2);
+	}
+
+	internal unsafe static int StrtoInt64(sbyte* str, long* result)
+	{
+		long num = long.MaxValue;
+		long num2 = long.MinValue;
+		sbyte* ptr = (sbyte*)malloc(strlen(str) + 1u);
+		sbyte* ptr2 = str;
+		sbyte* ptr3 = ptr;
+		double num3 = 1.0;
+		if (*ptr2 == 45)
+		{
+			*ptr3 = *ptr2;
+			ptr3++;
+			ptr2++;
+		}
+		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		{
+			*ptr3 = *ptr2;
+			ptr3++;
+			ptr2++;
+		}
+		if (*ptr2 == 46)
+		{
+			*ptr3 = *ptr2;
+			ptr3++;
+			ptr2++;
+			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			{
+				*ptr3 = *ptr2;
+				ptr3++;
+				ptr2++;
+			}
+		}
+		if ((((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 69 || (((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 68)))
+		{
+			*ptr3 = *ptr2;
+			ptr3++;
+			ptr2++;
+			switch ((int)(*ptr2))
+			{
+			case 45:
+			case 43:
+				*ptr3 = *ptr2;
+				ptr3++;
+				ptr2++;
+				break;
+			}
+			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			{
+				*ptr3 = *ptr2;
+				ptr3++;
+				ptr2++;
+			}
+		}
+		else
+		{
+			switch ((int)(*ptr2) - 71)
+			{
+			case 0:
+				num3 = 1000000000.0;
+				break;
+			case 4:
+				num3 = 1000.0;
+				break;
+			case 6:
+				num3 = 1000000.0;
+				break;
+			case 9:
+				num3 = 1E+15;
+				break;
+			case 13:
+				num3 = 1E+12;
+				break;
+			case 17:
+				num3 = 1E+18;
+				break;
+			case 18:
+				num3 = 1E+24;
+				break;
+			case 19:
+				num3 = 1E+21;
+				break;
+			case 26:
+				num3 = 1E-18;
+				break;
+			case 31:
+				num3 = 1E-15;
+				break;
+			case 36:
+				num3 = 1000.0;
+				break;
+			case 38:
+				num3 = 0.001;
+				break;
+			case 39:
+				num3 = 1E-09;
+				break;
+			case 41:
+				num3 = 1E-12;
+				break;
+			case 46:
+				num3 = 1E-06;
+				break;
+			case 50:
+				num3 = 1E-24;
+				break;
+			case 51:
+				num3 = 1E-21;
+				break;
+			}
+		}
+		*ptr3 = 0;
+		string text = new string(ptr);
+		bool flag = true;
+		decimal value = default(decimal);
+		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, null, out value);
+		decimal other = Convert.ToDecimal(num3);
+		value = value * other;
+		if (!flag2)
+		{
+			flag = false;
+		}
+		else
+		{
+			decimal d = num;
+			decimal d2 = num2;
+			if (value > d || value < d2)
+			{
+				flag = false;
+			}
+			else
+			{
+				*result = Convert.ToInt64(value);
+			}
+		}
+		free(ptr);
+		int result3;
+		if (flag)
+		{
+			result3 = 1;
+		}
+		else
+		{
+			result3 = 0;
+		}
+		return result3;
+	}
+
+	internal unsafe static int StrtoInt64_B(sbyte* str, long* result)
+	{
+		bool flag = true;
+		sbyte* ptr = (sbyte*)malloc(strlen(str) + 1u);
+		sbyte* ptr2 = str;
+		sbyte* ptr3 = ptr;
+		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		{
+			*ptr3 = *ptr2;
+			ptr3++;
+			ptr2++;
+		}
+		*ptr3 = 0;
+		string value = new string(ptr);
+		try
+		{
+			*result = Convert.ToInt64(value, 2);
+		}
+		catch (Exception)
+		{
+			flag = false;
+		}
+		free(ptr);
+		int result2;
+		if (flag)
+		{
+			result2 = 1;
+		}
+		else
+		{
+			result2 = 0;
+		}
+		return result2;
+	}
+
+	internal unsafe static int StrtoInt64_Q(sbyte* str, long* result)
+	{
+		bool flag = true;
+		sbyte* ptr = (sbyte*)malloc(strlen(str) + 1u);
+		sbyte* ptr2 = str;
+		sbyte* ptr3 = ptr;
+		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		{
+			*ptr3 = *ptr2;
+			ptr3++;
+			ptr2++;
+		}
+		*ptr3 = 0;
+		string value = new string(ptr);
+		try
+		{
+			*result = Convert.ToInt64(value, 8);
+		}
+		catch (Exception)
+		{
+			flag = false;
+		}
+		free(ptr);
+		int result2;
+		if (flag)
+		{
+			result2 = 1;
+		}
+		else
+		{
+			result2 = 0;
+		}
+		return result2;
+	}
+
+	internal unsafe static int SC_StrtoInt64(sbyte* ptr, sbyte** next, long* value, int* len)
+	{
+		long num = long.MaxValue;
+		long num2 = long.MinValue;
+		sbyte* ptr2 = ptr;
+		sbyte* ptr3 = ptr2 + 99;
+		sbyte num3 = 0;
+		int result = 1;
+		*value = 0L;
+		*next = ptr2;
+		while (*ptr2 <= 32)
+		{
+			sbyte* ptr4 = ptr2;
+			sbyte* ptr5 = ptr3;
+			ptr2++;
+			if (ptr4 > ptr5)
+			{
+				return result;
+			}
+		}
+		if (*ptr2 == 43 || *ptr2 == 45)
+		{
+			sbyte* ptr6 = ptr2;
+			sbyte* ptr7 = ptr3;
+			ptr2++;
+			if (ptr6 > ptr7)
+			{
+				return result;
+			}
+		}
+		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		{
+			sbyte* ptr8 = ptr2;
+			sbyte* ptr9 = ptr3;
+			ptr2++;
+			if (ptr8 > ptr9)
+			{
+				return result;
+			}
+		}
+		if (*ptr2 == 46)
+		{
+			sbyte* ptr10 = ptr2;
+			sbyte* ptr11 = ptr3;
+			ptr2++;
+			if (ptr10 > ptr11)
+			{
+				return result;
+			}
+			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			{
+				sbyte* ptr12 = ptr2;
+				sbyte* ptr13 = ptr3;
+				ptr2++;
+				if (ptr12 > ptr13)
+				{
+					return result;
+				}
+			}
+		}
+		if ((((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 68 || (((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 69)))
+		{
+			sbyte* ptr14 = ptr2;
+			sbyte* ptr15 = ptr3;
+			ptr2++;
+			if (ptr14 > ptr15)
+			{
+				return result;
+			}
+			if (*ptr2 == 45 || *ptr2 == 43)
+			{
+				sbyte* ptr16 = ptr2;
+				sbyte* ptr17 = ptr3;
+				ptr2++;
+				if (ptr16 > ptr17)
+				{
+					return result;
+				}
+			}
+			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			{
+				sbyte* ptr18 = ptr2;
+				sbyte* ptr19 = ptr3;
+				ptr2++;
+				if (ptr18 > ptr19)
+				{
+					return result;
+				}
+			}
+		}
+		num3 = *ptr2;
+		*ptr2 = 0;
+		*len = (int)strlen(ptr);
+		sbyte* ptr20 = (sbyte*)malloc((uint)(*len + 1));
+		memcpy(ptr20, ptr, (uint)(*len));
+		ptr20[*len] = 0;
+		string text = new string(ptr20);
+		decimal value2 = default(decimal);
+		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, null, out value2);
+		if (!flag2)
+		{
+			result = 0;
+		}
+		else
+		{
+			decimal d = num;
+			decimal d2 = num2;
+			if (value2 > d || value2 < d2)
+			{
+				result = 0;
+			}
+			else
+			{
+				*value = Convert.ToInt64(value2);
+			}
+		}
+		*ptr2 = num3;
+		free(ptr20);
+		return result;
+	}
+
+	internal static double ReduceAngle(long a64)
+	{
+		int num = 2;
+		decimal d = decimal.Parse("3.1415926535897932384626433832795");
+		decimal d2 = ((decimal)num) * d;
+		decimal num2 = Convert.ToDecimal(a64);
+		decimal result2 = num2 / d2;
+		long num3 = Convert.ToInt64(result2);
+		decimal result3 = (decimal)num3;
+		decimal result4 = result2 - result3;
+		result4 = d2 * result4;
+		return Convert.ToDouble(result4);
+	}
+
+	internal static double Int64Sin(long a64)
+	{
+		double argument = ReduceAngle(a64);
+		return Math.Sin(argument);
+	}
+
+	internal static double Int64Cos(long a64)
+	{
+		double argument = ReduceAngle(a64);
+		return Math.Cos(argument);
+	}
+
+	internal static double Int64Tan(long a64)
+	{
+		double argument = ReduceAngle(a64);
+		return Math.Tan(argument);
+	}
+
+	internal static double LogLargeDecimal(decimal a64)
+	{
+		decimal value = decimal.Parse("3037000499.9760496922867524030306");
+		decimal d = a64 / value;
+		return Math.Log(Convert.ToDouble(value)) + Math.Log(Convert.ToDouble(d));
+	}
+
+	internal static double Int64Asinh(long a64)
+	{
+		double result;
+		if (a64 == long.MinValue)
+		{
+			decimal value = a64;
+			decimal num2 = -value;
+			result = -(Math.Log(2.0) + LogLargeDecimal(num2));
+		}
+		else
+		{
+			long num3;
+			double num4;
+			if (a64 < 0)
+			{
+				num3 = -a64;
+			}
+			else
+			{
+				num3 = a64;
+			}
+			if (num3 > 3037000499L)
+			{
+				decimal value2 = (decimal)num3;
+				num4 = Math.Log(2.0) + LogLargeDecimal(value2);
+			}
+			else
+			{
+				double d = Math.Sqrt((double)(num3 * num3 + 1L));
+				num4 = Math.Log((double)num3 + d);
+			}
+			if (a64 < 0)
+			{
+				num4 = -num4;
+			}
+			result = num4;
+		}
+		return result;
+	}
+
+	internal static double Int64Acosh(long a64)
+	{
+		double result;
+		if (a64 > 4294967296L)
+		{
+			decimal value = a64;
+			result = Math.Log(2.0) + LogLargeDecimal(value);
+		}
+		else
+		{
+			double num = (double)a64;
+			result = Math.Log(num + Math.Sqrt(num - 1.0) * Math.Sqrt(num + 1.0));
+		}
+		return result;
+	}
+
+	internal static double Int64TrigFunc(int op, long source)
+	{
+		double result;
+		switch (op - 26)
+		{
+		case 0:
+			result = Int64Sin(source);
+			break;
+		case 1:
+			result = Int64Cos(source);
+			break;
+		case 2:
+			result = Int64Tan(source);
+			break;
+		case 3:
+			result = 1.0 / Int64Tan(source);
+			break;
+		case 13:
+			result = Int64Asinh(source);
+			break;
+		case 14:
+			result = Int64Acosh(source);
+			break;
+		default:
+			result = -1.0;
+			break;
+		}
+		return result;
+	}
+
+	internal unsafe static int Int64SumFunc(long* arrayData, long* arraySum, int arrayLength)
+	{
+		long num = long.MaxValue;
+		long num2 = long.MinValue;
+		decimal d = 0;
+		for (int i = 0; i < arrayLength; i++)
+		{
+			decimal d2 = Convert.ToDecimal(*arrayData);
+			d += d2;
+			arrayData++;
+		}
+		int result;
+		if (d > num || d < num2)
+		{
+			result = 0;
+		}
+		else
+		{
+			*arraySum = Convert.ToInt64(d);
+			result = 1;
+		}
+		return result;
+	}
+
+	internal unsafe static int Int64MathFunc(int aFunc, long source, long operand, long* target)
+	{
+		long num = long.MaxValue;
+		long num2 = long.MinValue;
+		decimal d = default(decimal);
+		bool result = true;
+		int num3 = aFunc;
+		if (num3 == 100)
+		{
+			decimal other3 = Convert.ToDecimal(operand);
+			d = Convert.ToDecimal(source) + other3;
+		}
+		else if (num3 == 101)
+		{
+			decimal other2 = Convert.ToDecimal(operand);
+			d = Convert.ToDecimal(source) - other2;
+		}
+		else if (num3 == 102)
+		{
+			try
+			{
+				decimal other = Convert.ToDecimal(operand);
+				d = Convert.ToDecimal(source) * other;
+			}
+			catch (Exception)
+			{
+				result = false;
+			}
+		}
+		else
+		{
+			result = false;
+		}
+		if (result)
+		{
+			decimal value = num;
+			decimal value2 = num2;
+			if (d > value || d < value2)
+			{
+				result = false;
+			}
+			else
+			{
+				*target = Convert.ToInt64(d);
+			}
+		}
+		return result ? 1 : 0;
+	}
+
+	internal unsafe static void NamespaceAddReferenceItem(void* controlPtr, sbyte* name, sbyte* assembly, [MarshalAs(UnmanagedType.U1)] bool isSelected)
+	{
+		IImportDotNetNamespacesView importDotNetNamespacesView = null;
+		object target = ((GCHandle)(IntPtr)controlPtr).Target;
+		if (target != null)
+		{
+			importDotNetNamespacesView = (IImportDotNetNamespacesView)target;
+			if (importDotNetNamespacesView != null)
+			{
+				importDotNetNamespacesView.AddReferenceItem(new string(name), new string(assembly), isSelected);
+			}
+		}
+	}
+
+	internal static void ShowNamespaceDialog()
+	{
+		ImportDotNetNamespacesDialog importDotNetNamespacesDialog = new ImportDotNetNamespacesDialog();
+		importDotNetNamespacesDialog.ShowDialog();
+	}
+
+	internal static int get_ForceOutputEveryNIterations()
+	{
+		return ProcessStatsLogger.ForceOutputEveryNIterations;
+	}
+
+	internal static void set_ForceOutputEveryNIterations(int value)
+	{
+		ProcessStatsLogger.ForceOutputEveryNIterations = value;
+	}
+
+	internal static int get_ForceOutputOnInterval()
+	{
+		return ProcessStatsLogger.ForceOutputOnInterval;
+	}
+
+	internal static void set_ForceOutputOnInterval(int value)
+	{
+		ProcessStatsLogger.ForceOutputOnInterval = value;
+	}
+
+	internal static void LogProcessStats(int iter)
+	{
+		ProcessStatsLogger.LogStats(iter);
+	}
+
+	internal static void LogProcessStatsEx(int iter, [MarshalAs(UnmanagedType.U1)] bool forceOutput)
+	{
+		ProcessStatsLogger.LogStats(iter, forceOutput);
+	}
+
+	internal unsafe static void* CreateVeePropertyGrid(void** pVeeRealWindowHandle, void* propGridSiteView, int left, int right, int width, int height)
+	{
+		PropertyGrid propertyGrid = new VeePropertyGrid((IntPtr)propGridSiteView);
+		propertyGrid.SetBounds(left, right, width, height);
+		*pVeeRealWindowHandle = propertyGrid.Handle.ToPointer();
+		return ((IntPtr)GCHandle.Alloc(propertyGrid)).ToPointer();
+	}
+
+	internal unsafe static void* GetVeePropertyGridWindowHandle(void* aPropGrid)
+	{
+		if (aPropGrid == null)
+		{
+			throw new ArgumentNullException("aPropGrid");
+		}
+		object target = ((GCHandle)(IntPtr)aPropGrid).Target;
+		if (target != null)
+		{
+			PropertyGrid propertyGrid = (PropertyGrid)target;
+			if (propertyGrid != null)
+			{
+				return propertyGrid.Handle.ToPointer();
+			}
+		}
+		return null;
+	}
+
+	internal unsafe static void SetVeePropertyGridBounds(void* aPropGrid, int left, int top, int width, int height)
+	{
+		if (aPropGrid == null)
+		{
+			throw new ArgumentNullException("aPropGrid");
+		}
+		object target = ((GCHandle)(IntPtr)aPropGrid).Target;
+		if (target != null)
+		{
+			((PropertyGrid)target).SetBounds(left, top, width, height);
+		}
+	}
+
+	internal unsafe static void SetVeePropertyGridSelectedObject(void* aPropGrid, void* proxyPropertyClass)
+	{
+		if (aPropGrid == null)
+		{
+			throw new ArgumentNullException("aPropGrid");
+		}
+		if (proxyPropertyClass == null)
+		{
+			throw new ArgumentNullException("proxyPropertyClass");
+		}
+		object target = ((GCHandle)(IntPtr)aPropGrid).Target;
+		object target2 = ((GCHandle)(IntPtr)proxyPropertyClass).Target;
+		if (target != null && target2 != null)
+		{
+			((PropertyGrid)target).SelectedObject = target2;
+		}
+	}
+
+	internal unsafe static void SetVeePropertyGridSelectedObjects(void* aPropGrid, void** proxyPropertyClasses, int numMultiObjects)
+	{
+		if (aPropGrid == null)
+		{
+			throw new ArgumentNullException("aPropGrid");
+		}
+		if (proxyPropertyClasses == null)
+		{
+			throw new ArgumentNullException("proxyPropertyClasses");
+		}
+		object target = ((GCHandle)(IntPtr)aPropGrid).Target;
+		if (target != null)
+		{
+			object[] array = new object[numMultiObjects];
+			for (int i = 0; i < numMultiObjects; i++)
+			{
+				object target2 = ((GCHandle)(IntPtr)proxyPropertyClasses[i]).Target;
+				array[i] = target2;
+			}
+			((PropertyGrid)target).SelectedObjects = array;
+		}
+	}
+
+	internal unsafe static void ClearVeePropertyGridSelectedObject(void* aPropGrid)
+	{
+		if (aPropGrid == null)
+		{
+			throw new ArgumentNullException("aPropGrid");
+		}
+		object target = ((GCHandle)(IntPtr)aPropGrid).Target;
+		if (target != null)
+		{
+			((PropertyGrid)target).SelectedObject = null;
+		}
+	}
+
+	internal unsafe static void SetVeePropertyGridDisabled(void* aPropGrid)
+	{
+		if (aPropGrid == null)
+		{
+			throw new ArgumentNullException("aPropGrid");
+		}
+		object target = ((GCHandle)(IntPtr)aPropGrid).Target;
+		if (target != null)
+		{
+			((PropertyGrid)target).Enabled = false;
+		}
+	}
+
+	internal unsafe static void SetVeePropertyGridEnabled(void* aPropGrid)
+	{
+		if (aPropGrid == null)
+		{
+			throw new ArgumentNullException("aPropGrid");
+		}
+		object target = ((GCHandle)(IntPtr)aPropGrid).Target;
+		if (target != null)
+		{
+			((PropertyGrid)target).Enabled = true;
+		}
+	}
+
+	internal unsafe static void ReleaseGCHandlePointer(void* voidPtrFromGCHandleAlloc)
+	{
+		if (voidPtrFromGCHandleAlloc == null)
+		{
+			throw new ArgumentNullException("voidPtrFromGCHandleAlloc");
+		}
+		GCHandle gCHandle = (GCHandle)(IntPtr)voidPtrFromGCHandleAlloc;
+		gCHandle.Free();
+	}
+
+	internal unsafe static void* CreateProxyClass(void* carrier)
+	{
+		VeePropertyProxy obj = new VeePropertyProxy((IntPtr)carrier);
+		return ((IntPtr)GCHandle.Alloc(obj)).ToPointer();
+	}
+
+	internal unsafe static void throwManagedException(sbyte* message)
+	{
+		throw new Exception(new string(message));
+	}
+
+	internal static void DebugAssertMcpp()
+	{
+	}
+
+	internal unsafe static void* SWindowManager_ApplicationWindowHandle()
+	{
+		IWindowManager windowManager = (IWindowManager)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SWindowManager));
+		void* result = null;
+		if (windowManager != null)
+		{
+			result = windowManager.MainWindow.Handle.ToPointer();
+		}
+		return result;
+	}
+
+	internal static void SWindowManager_ActivateToolWindow_PropertiesWindow()
+	{
+		IdeApplication ideApplication = (IdeApplication)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SApplication));
+		ideApplication.Commands.RaiseCommand("View.PropertiesWindow");
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool SWindowManager_ToolWindowExists_FindResults()
+	{
+		IWindowManager windowManager = (IWindowManager)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SWindowManager));
+		bool result = false;
+		if (windowManager != null)
+		{
+			result = windowManager.ToolWindows.Contains(ToolWindowId.FindResultsWindow);
+		}
+		return result;
+	}
+
+	internal static void SWindowManager_ActivateToolWindow_FindResults()
+	{
+		IWindowManager windowManager = (IWindowManager)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SWindowManager));
+		if (windowManager != null)
+		{
+			windowManager.ToolWindows[ToolWindowId.FindResultsWindow].Activate();
+		}
+	}
+
+	internal static void SWindowManager_RaiseClientViewChangedEvent()
+	{
+		IWindowManagerInternal windowManagerInternal = (IWindowManagerInternal)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SWindowManager));
+		if (windowManagerInternal != null)
+		{
+			windowManagerInternal.RaiseClientViewChangedEvent();
+		}
+	}
+
+	internal unsafe static void SWindowManager_UpdateWindowsTitleFromPP(sbyte* newTitle)
+	{
+		IWindowManagerInternal windowManagerInternal = (IWindowManagerInternal)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SWindowManager));
+		if (windowManagerInternal != null)
+		{
+			windowManagerInternal.UpdateWindowsTitleFromPP(new string(newTitle));
+		}
+	}
+
+	internal unsafe static int SStatusBar_get_CurrentStatusMessage(sbyte* buffer, int bufferLength)
+	{
+		IStatusBar statusBar = (IStatusBar)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SStatusBar));
+		string text = null;
+		int result = 0;
+		if (statusBar != null)
+		{
+			text = statusBar.CurrentStatusMessage;
+			if (text != null)
+			{
+				result = text.Length;
+				if (buffer != null)
+				{
+					MarshalAndCopyStringToAnsiBuffer(text, buffer, bufferLength);
+				}
+			}
+		}
+		return result;
+	}
+
+	internal static int SStatusBar_get_ProgressBarVisible()
+	{
+		IStatusBar statusBar = (IStatusBar)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SStatusBar));
+		int result = 0;
+		if (statusBar != null)
+		{
+			result = (statusBar.ProgressBarVisible ? 1 : 0);
+		}
+		return result;
+	}
+
+	internal static void SStatusBar_set_ProgressBarVisible(int value)
+	{
+		IStatusBar statusBar = (IStatusBar)ServiceManager.Instance.GetService(typeof(Agilent.Vee.ObjectModel.SStatusBar));
+		if (statusBar != null)
+		{
+			statusBar.ProgressBarVisible = value != 0;
+		}
+	}
+}

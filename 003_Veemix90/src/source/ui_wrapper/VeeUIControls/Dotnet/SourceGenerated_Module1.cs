@@ -1,0 +1,1112 @@
+using System;
+using System.Runtime.InteropServices;
+
+internal unsafe partial class Module1 
+{
+    internal static  bool GetDotNetFormulaCanRedo(void* aTextBox)
+    {
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return false;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            return ((global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox).CanRedo;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return false;
+    }
+
+    internal static  void DotNetFormulaUndo(void* aTextBox)
+    {
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            ((global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox).Undo();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+    internal static  void DotNetFormulaRedo(void* aTextBox)
+    {
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            ((global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox).Redo();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe void SetDotNetFormulaReadonly(void* aTextBox, bool readOnly, int r, int g, int b, int rText, int gText, int bText)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        formulaBox = null;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            formulaBox.ReadOnly = readOnly;
+            var colorBk = System.Drawing.Color.FromArgb(r, g, b);
+            formulaBox.BackColor = colorBk;
+            var colorFk = System.Drawing.Color.FromArgb(rText, gText, bText);
+            formulaBox.ForeColor = colorFk;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe void ShowDotNetFormulaHScrollBar(void* aTextBox, bool bShowHScrollBar)
+    {
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            if (bShowHScrollBar)
+                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)(global::Agilent.Vee.UIControls.DotNetFormulaBox)
+                                                    lAgilentVeeUIControlsDotNetFormulaBox).ScrollBarType = 
+                                                    ActiproSoftware.SyntaxEditor.ScrollBarType.Both;
+            
+            else
+                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)(global::Agilent.Vee.UIControls.DotNetFormulaBox) 
+                                                    lAgilentVeeUIControlsDotNetFormulaBox).ScrollBarType = 
+                                                    ActiproSoftware.SyntaxEditor.ScrollBarType.Vertical;                                               
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe void ShowDotNetFormulaMatchingBrackets(void* aTextBox, bool bMatchingBrackets)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            formulaBox.BracketHighlightingVisible = bMatchingBrackets;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe void SetupIntelliPromptMemberListPool(int size)
+    {
+	    ho = size;
+	    hn = (_IntelliPromptMemberListPoolItem*) (malloc((uint)(ho * 16)));
+        hm = hn;
+    }
+
+    internal static unsafe void AddIntelliPromptMemberList(void* aTextBox)
+    {
+        ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem item;
+        int index;
+        global::System.Collections.Generic.SortedDictionary<String, ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem> items = null;
+        string description = null;
+
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+        items = null;
+        description = null;
+        item = null;
+        global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem = null;
+        global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem[] lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray = null;
+
+        if (aTextBox == null || hn == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            items = new global::System.Collections.Generic.SortedDictionary<String, ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem>(StringComparer.CurrentCultureIgnoreCase);
+            for (index = 0; index < ho; index++)
+            {
+                _ = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
+                description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string((sbyte*) *((int*) ((byte*) hn + index * 16 + 4))));
+
+                if (*((int*) ((byte*) hn + index * 16 + 8)) != 0)
+                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string((sbyte*) *((int*) (
+                    (byte*) hn + index * 16))), *((int*) ((byte*) hn + index * 16 + 12)), description, new string((sbyte*) *((int*) (
+                    (byte*) hn + index * 16 + 8))), (string) null);
+                else
+                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string((sbyte*) *((int*) (
+                    (byte*) hn + index * 16))), *((int*) ((byte*) hn + index * 16 + 12)), description);
+
+                try
+                {
+                    items.Add(item.Text, item);
+                }
+                catch (global::System.ArgumentException lSystemArgumentException)
+                {
+                    lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem = items[item.Text];
+                    if (item.ImageIndex == 4 || item.ImageIndex == 5)
+                    {
+                        if (item.ImageIndex == lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem.ImageIndex && item.
+                            Text.Length < lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem.Text.Length)
+                            items[item.Text] = item;
+                    }
+                    if (item.ImageIndex == 21)
+                        items[item.Text] = item;
+                }
+            }
+
+            lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray = new global::ActiproSoftware.SyntaxEditor.
+            IntelliPromptMemberListItem[items.Count];
+            items.Values.CopyTo(lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray, 0);
+
+            ((ActiproSoftware.SyntaxEditor.SyntaxEditor) formulaBox).IntelliPrompt.MemberList.AddRange(
+            lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+
+        free(hn);
+        hn = null;
+        return;
+    }
+
+    internal static unsafe void AddIntelliPromptInfoTip(void* aTextBox, sbyte* itemDesc)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        string description = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+        description = null;
+
+        if (aTextBox == null || itemDesc == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object)gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            _ = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
+            description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(itemDesc));
+            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.ParameterInfo.Info.Add(description);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void HideDotNetFormulaErrorTips(void* aTextBox)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+
+            if ((object)((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).Document.LineIndicators != null)
+            {
+                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).Document.LineIndicators.Clear();
+            }
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe void HideDotNetFormulaIntelliWindows(void* aTextBox)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.ParameterInfo.Hide();
+            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.MemberList.Abort();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe void AddIntelliPromptEquationHead(void* aTextBox, sbyte* head)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).SelectedView.InsertSurroundingText(new string(head), string.Empty);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe void AddIntelliPromptMemberItemDescription(void* aTextBox, sbyte* itemDesc)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+
+        if (aTextBox == null || itemDesc == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            var ActiproShow = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
+            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.MemberList.SelectedItem.Description =
+            global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(itemDesc));
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void ReleaseActiporResource(void* aTextBox)
+    {
+        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        System.IDisposable disposable = null;
+        object lAgilentVeeUIControlsDotNetFormulaBox = null;
+        formulaBox = null;
+        disposable = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
+        try
+        {
+            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            ((global::System.Windows.Forms.Control) formulaBox).SuspendLayout();
+            disposable = formulaBox;
+            if (disposable != null)
+            {
+                disposable.Dispose();
+                return;
+            }
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+
+        return;
+    }
+
+    internal static unsafe void* GetDotNetListView(void** pHandle, void* parentHandle, void* viewId, int a, int b, int c, int d, bool showHScrollBar)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
+
+        lAgilentVeeUIControlsDotNetListView = new global::Agilent.Vee.UIControls.DotNetListView((IntPtr) viewId, (IntPtr) parentHandle, a, b, c, d, showHScrollBar);
+
+        *pHandle = ((IntPtr) lAgilentVeeUIControlsDotNetListView.Handle).ToPointer();
+
+        GCHandle gch = GCHandle.Alloc((object) lAgilentVeeUIControlsDotNetListView);
+        return ((IntPtr) gch).ToPointer();
+    }
+
+    internal static unsafe void* DotNetListViewPrintToBitmap(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+
+        if (aListView == null)
+        {
+            return null;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            return ((IntPtr) (
+                    (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).
+                    RenderToBitmap().GetHbitmap()).ToPointer();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return null;
+    }
+
+    internal static unsafe int GetFirstHighlightedLineIndex(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return -1;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            if (((global::System.Windows.Forms.ListBox) (
+                global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).SelectedIndices.
+                Count != 0)
+            {
+                return ((global::System.Windows.Forms.ListBox) (
+                global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).SelectedIndices[0];
+            }
+            return -1;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return -1;
+    }
+
+    internal static unsafe int GetDotNetListViewSize(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return -1;
+        }
+        GCHandle gch = ((GCHandle) ((IntPtr) aListView));
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            return ((global::System.Windows.Forms.ListBox) (
+                   (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).Items.Count);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return -1;
+    }
+
+    internal static unsafe int GetDotNetListViewSelectedSize(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return -1;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            return((global::System.Windows.Forms.ListBox) (
+                    (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).
+                    SelectedItems.Count);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return -1;
+    }
+
+    internal static  void HighlightItemAtLine(void* aListView, int index)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        object lAgilentVeeUIControlsDotNetListView = null;
+        listView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            listView = (global::Agilent.Vee.UIControls.DotNetListView)
+                          lAgilentVeeUIControlsDotNetListView;
+            listView.HighlightAtLine(index);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void MoveToTopLine(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).MoveToTopLine();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void MoveToNextLine(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).MoveToNextLine();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void MoveToPreLine(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).MoveToPreLine();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void InsertItemAtIndex(void* aListView, int lineNum, sbyte* content)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+        string itemText = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        itemText = new string(content);
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).InsertItemAtPos(lineNum, itemText);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void DeleteItemAtIndex(void* aListView, int lineNum)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).DeleteItemAtIndex(lineNum);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static  void UpdateItemContent(void* aListView, int lineNum, sbyte* content)
+    {
+        string itemText;
+        object lAgilentVeeUIControlsDotNetListView = null;
+        itemText = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            itemText = new string(content);
+            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).EditItemContent(lineNum, itemText);
+        }
+        catch (Exception lSystemException)
+        {
+        }
+    }
+
+    internal static unsafe sbyte* GetItemTextAt(void* aListView, int aPos)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return null;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            return MarshalAndCopyStringToAnsi(
+                   ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).
+                   GetItemTextAt(aPos));
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return null;
+    }
+
+    internal static unsafe int GetLastHighlightLine(void* aListView)
+    {
+        object lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return -1;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        try
+        {
+            return ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).LastHighlightItem;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return -1;
+    }
+
+    internal static unsafe void GetCurrentSelectedIndices(void* aListView, int* indexArray, int size)
+    {
+        int count;
+        int index;
+        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
+        object target =  null;
+        lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        target = (object) gch.Target;
+        lAgilentVeeUIControlsDotNetListView = (global::Agilent.Vee.UIControls.DotNetListView) target;
+        try
+        {
+            count = ((global::System.Windows.Forms.ListBox) lAgilentVeeUIControlsDotNetListView).SelectedIndices.Count;
+            if (count + 1 != size)
+            {
+                return;
+            }
+
+            for (index = 0; index < count; index++)
+            {
+                indexArray[index] = ((global::System.Windows.Forms.ListBox)
+                                                lAgilentVeeUIControlsDotNetListView).SelectedIndices[index];
+            }
+
+            indexArray[count] = -1;
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return;
+    }
+
+    internal static unsafe void SetDotNetListViewReadonly (void* aListView, bool readOnly)
+
+    {
+        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        object lAgilentVeeUIControlsDotNetListView = null;
+        listView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        try
+        {
+            listView.ReadOnly = readOnly;
+            listView.BuildColors();
+            ((global::System.Windows.Forms.ListBox) listView).BorderStyle = global::System.Windows.Forms.BorderStyle.
+            Fixed3D;
+            ((global::System.Windows.Forms.Control) listView).Invalidate();
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return;
+    }
+
+    internal static  void SetDotNetListViewColors(void* aListView, int backColorIdx, int foreColorIdx, int 
+    hlBackColorIdx, int hlForeColorIdx, int runBackColorIdx, int runForeColorIdx)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        object lAgilentVeeUIControlsDotNetListView = null;
+        listView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        try
+        {
+            listView.UpdateColors(backColorIdx, foreColorIdx, hlBackColorIdx, hlForeColorIdx, runBackColorIdx, 
+            runForeColorIdx);
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return;
+    }
+
+    internal static  void SetFocusToDotNetListView(void* aListView)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        object lAgilentVeeUIControlsDotNetListView = null;
+        listView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        try
+        {
+            listView.SetFocusToSelf();
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return;
+    }
+
+    internal static  bool IsMultiSelected(void* aListView)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
+        object target = null;
+        lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return false;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        target = (object) gch.Target;
+        lAgilentVeeUIControlsDotNetListView = (global::Agilent.Vee.UIControls.DotNetListView) target;
+        try
+        {
+            return lAgilentVeeUIControlsDotNetListView.IsMultiSelected();
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return false;
+    }
+
+    internal static  void RefreshDotNetListView(void* aListView)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        object lAgilentVeeUIControlsDotNetListView = null;
+        listView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        try
+        {
+            ((global::System.Windows.Forms.ListBox) listView).Refresh();
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return;
+    }
+
+    internal static  void SetDotNetListViewDrawMode(void* aListView, int drawMode)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        int mode;
+        object lAgilentVeeUIControlsDotNetListView = null;
+        listView = null;
+
+        if (aListView == null)
+        {
+            return;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
+        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        try
+        {
+            mode = drawMode;
+            switch (mode)
+            {
+                case 0:
+                    ((global::System.Windows.Forms.ListBox) listView).DrawMode = System.Windows.Forms.DrawMode.
+                    OwnerDrawFixed;
+                    break;
+                case 1:
+                    ((global::System.Windows.Forms.ListBox) listView).DrawMode = System.Windows.Forms.DrawMode.
+                    OwnerDrawVariable;
+                    break;
+                default:
+                    ((global::System.Windows.Forms.ListBox) listView).DrawMode = System.Windows.Forms.DrawMode.Normal;
+                    break;
+            }
+            ((global::System.Windows.Forms.Control) listView).Invalidate();
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+        return;
+    }
+
+    internal static  bool IsSingleTransSelected (void* aListView)
+    {
+        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
+        object target = null;
+        lAgilentVeeUIControlsDotNetListView = null;
+
+        if (aListView == null)
+        {
+            return false;
+        }
+
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
+
+        target = (object) gch.Target;
+        lAgilentVeeUIControlsDotNetListView = (global::Agilent.Vee.UIControls.DotNetListView) target;
+        try
+        {
+            if (((global::System.Windows.Forms.ListBox) lAgilentVeeUIControlsDotNetListView).SelectedItems.Count != 0)
+                if (!lAgilentVeeUIControlsDotNetListView.IsMultiSelected())
+                {
+                    if (((global::System.Windows.Forms.ListBox) lAgilentVeeUIControlsDotNetListView).SelectedIndex !=
+                    lAgilentVeeUIControlsDotNetListView.DefaultItemIndex)
+                    {
+                        return true;
+                    }
+                    return false;
+                }
+                else
+                {
+                    return false;
+                }
+            else
+            {
+                return false;
+            }
+        }
+        catch (Exception lSystemException)
+        {
+        }
+
+        return false;
+    }
+
+    internal static  unsafe void* GetDotNetScpiEditBox(void** pHandle, void* parentHandle, int a, int b, int c, 
+    int d, sbyte* scpiFileName)
+    {
+        global::Agilent.Vee.UIControls.DotNetScpiEditBox newEditBox = null;
+        global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
+        newEditBox = null;
+        editBox = null;
+        newEditBox = new global::Agilent.Vee.UIControls.DotNetScpiEditBox((IntPtr) parentHandle, a, b, c, d);
+        editBox = newEditBox;
+        if ((object)editBox!=null)
+            editBox.ScpiXmlFileName = new string(scpiFileName);
+        *pHandle = ((IntPtr) editBox.Handle).ToPointer();
+
+        GCHandle gch = GCHandle.Alloc((object) editBox);
+        return ((IntPtr) gch).ToPointer();
+    }
+
+    internal static unsafe void SetDotNetScipText(void* scpiBox, sbyte* text)
+    {
+        global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
+        object lAgilentVeeUIControlsDotNetScpiEditBox = null;
+        editBox = null;
+
+        if (scpiBox == null)
+        {
+            return;
+        }
+
+        try
+        {
+            GCHandle gch = (GCHandle) ((IntPtr) scpiBox);
+
+            lAgilentVeeUIControlsDotNetScpiEditBox = (object) gch.Target;
+            editBox = (global::Agilent.Vee.UIControls.DotNetScpiEditBox) lAgilentVeeUIControlsDotNetScpiEditBox;
+            editBox.Text = new string(text);
+            editBox.SelectedAllText();
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+
+        return;
+    }
+
+    internal static unsafe sbyte* GetDotNetScipText(void* scpiBox)
+    {
+        global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
+        object lAgilentVeeUIControlsDotNetScpiEditBox = null;
+        editBox = null;
+
+        if (scpiBox == null)
+        {
+            return null;
+        }
+
+        try
+        {
+            GCHandle gch = (GCHandle) ((IntPtr) scpiBox);
+
+            lAgilentVeeUIControlsDotNetScpiEditBox = (object) gch.Target;
+            editBox = (global::Agilent.Vee.UIControls.DotNetScpiEditBox) lAgilentVeeUIControlsDotNetScpiEditBox;
+            if (editBox != null)
+            {
+                if (hr != null)
+                {
+                    Marshal.FreeHGlobal((global::System.IntPtr)(void*) hr);
+                    hr = null;
+                }
+
+                global::System.IntPtr textPtr = global::System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(
+                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)editBox).Text);
+                hr = (sbyte*) textPtr.ToPointer();
+            }
+        }
+        catch (Exception lSystemException)
+        {
+        }
+
+        return hr;
+    }
+
+    internal static unsafe void* GetDotNetTextBox(void** pHandle, void* parentHandle, void* viewId, int a, int b, int c, int d, bool showHScrollBar, bool textOnly, bool isModal, bool ignoreInput)
+    {
+        global::Agilent.Vee.UIControls.DotNetTextBox newTextBox = null;
+        global::Agilent.Vee.UIControls.DotNetTextBox textBox = null;
+        newTextBox = null;
+        textBox = null;
+        newTextBox = new global::Agilent.Vee.UIControls.DotNetTextBox((IntPtr) viewId, (IntPtr) parentHandle, a, b, c, d, showHScrollBar, textOnly, 
+        isModal, ignoreInput);
+        textBox = newTextBox;
+        *pHandle = ((IntPtr) textBox.Handle).ToPointer();
+
+        GCHandle gch = GCHandle.Alloc((object) textBox);
+        return ((IntPtr) gch).ToPointer();
+    }
+
+    internal static unsafe void SetDotNetWindowText(void* aTextBox, sbyte* text)
+    {
+        global::Agilent.Vee.UIControls.DotNetTextBox textBox = null;
+        object lAgilentVeeUIControlsDotNetTextBox = null;
+        textBox = null;
+
+        if (aTextBox == null)
+        {
+            return;
+        }
+
+        try
+        {
+            GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
+
+            lAgilentVeeUIControlsDotNetTextBox = (object) gch.Target;
+            textBox = (global::Agilent.Vee.UIControls.DotNetTextBox) lAgilentVeeUIControlsDotNetTextBox;
+            if (textBox.TextOnly)
+            {
+                ((global::System.Windows.Forms.RichTextBox) textBox).Text = new string(text);
+            }
+            else
+            {
+                try
+                {
+                    ((global::System.Windows.Forms.RichTextBox) textBox).Rtf = new string(text);
+                }
+                catch (global::System.ArgumentException lSystemArgumentException)
+                {
+                    ((global::System.Windows.Forms.RichTextBox) textBox).Text = new string(text);
+                    textBox.IsOldStyle = true;
+                }
+            }
+
+            return;
+        }
+        catch (Exception lSystemException)
+        {
+        }
+
+        return;
+    }
+}
