@@ -153,6 +153,25 @@ namespace Agilent.Vee.VeerunInterop
         }
 
         /// <summary>
+        /// Convert the view mode that is returned by dll_GetProperty
+        /// </summary>
+        /// <param name="viewMode">The view mode, as a short</param>
+        public static ViewMode ConvertShortToViewMode(short viewMode)
+        {
+            switch (viewMode)
+            {
+                case 0:
+                    return ViewMode.Detail;
+
+                case 1:
+                    return ViewMode.Panel;
+
+                default:
+                    throw new System.ArgumentException(string.Format("Unknown ViewMode {0}", viewMode));
+            }
+        }
+
+        /// <summary>
         /// Convert an execution mode to the compatibility mode used by dll_GetProperty
         /// </summary>
         /// <param name="execMode">The enum to set the compatibility as.</param>
