@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Globalization;
 using Agilent.Vee.Ide.Dialogs;
-using Agilent.Vee.IOInterface;
 using Agilent.Vee.Vee2NetInterop;
 using Agilent.Vee.VeerunInterop;
 using Agilent.Vee.Vee2Net;

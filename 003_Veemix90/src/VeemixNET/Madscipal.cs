@@ -1,5 +1,4 @@
 using System;
-using veeman90;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Drawing;
@@ -7,17 +6,12 @@ using System.IO;
 using System.Reflection;
 using System.ComponentModel;
 using Agilent.Vee.UIControls;
-using Agilent.Vee.Ide.MadscipalIntegration;
-using Agilent.Vee.VeeTools;
 using Agilent.Vee.Win32Interop;
 using Agilent.Vee.ActiveDocView;
 using Agilent.Vee.Diagnostics.ErrorReporting;
-using Agilent.Vee.ErrorManagement;
 using Agilent.Vee.VeerunInterop;
 using Agilent.Vee.Services;
-using Agilent.VeeDev;
 using Agilent.Vee.Ide;
-using Agilent.Vee.Ide.ErrorsAndWarnings;
 using Agilent.Vee.Ide.Services;
 using Agilent.Vee.ObjectModel;
 

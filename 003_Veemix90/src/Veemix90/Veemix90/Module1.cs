@@ -3,24 +3,16 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-using Vee;
-using Vee.Drivers;
-using Vee.Drivers.MultiLines;
-using Veeman90;
 
 using Agilent.Vee;
 using Agilent.Vee.Services;
-using Agilent.Vee.UserProgram.Providers;
 using Agilent.Vee.UIControls;
-using Agilent.Vee.MixedSignalTriggerLib;
-using Agilent.Vee.Extensions;
 using Agilent.Vee.VeerunInterop;
 using Agilent.Vee.Vee2NetInterop;
 
 using Agilent.Vee.ObjectModel;
 using Agilent.Vee.Ide.Services;
 using ActiproSoftware.SyntaxEditor;
-using Agilent.Vee.ValueBuffers;
 
 /// <summary>
 /// Interop methods used by VEE

@@ -1,10 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using Microsoft.VisualC;
 using System.Windows.Forms;
-using veeman90;
 using Agilent.Vee.ObjectModel;
-using Vee2net;
 using Agilent.Vee.Ide.Dialogs;
 
 

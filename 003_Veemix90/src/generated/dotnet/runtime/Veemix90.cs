@@ -153,7 +153,7 @@ internal partial class Module1
         InstrumentManagerDataInfo instrumentManagerDataInfo = service.IOGetSelectedItem();
         if (instrumentManagerDataInfo == null)
             return (void*) 0;
-        void* p = (void*) Module1.malloc((uint) 28);
+        void* p = (void*) Module1.malloc((uint) sizeof(VTV_ITEM));
         VTV_ITEM* vtvItemPtr1 = (VTV_ITEM*) p;
         vtvItemPtr1 -> pszText = (void*) Module1.MarshalAndCopyStringToAnsi(instrumentManagerDataInfo.Name);
         vtvItemPtr1 -> iImage = unchecked ((short) instrumentManagerDataInfo.ImageIndex);

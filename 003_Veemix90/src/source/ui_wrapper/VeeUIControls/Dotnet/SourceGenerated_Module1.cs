@@ -151,7 +151,7 @@ internal unsafe partial class Module1
     internal static unsafe void SetupIntelliPromptMemberListPool(int size)
     {
 	    ho = size;
-	    hn = (_IntelliPromptMemberListPoolItem*) (malloc((uint)(ho * 16)));
+	    hn = (_IntelliPromptMemberListPoolItem*) (malloc((uint)(ho * sizeof(_IntelliPromptMemberListPoolItem))));
         hm = hn;
     }
 
@@ -186,15 +186,12 @@ internal unsafe partial class Module1
             for (index = 0; index < ho; index++)
             {
                 _ = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
-                description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string((sbyte*) *((int*) ((byte*) hn + index * 16 + 4))));
+                description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(hn[index].pszDescription));
 
-                if (*((int*) ((byte*) hn + index * 16 + 8)) != 0)
-                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string((sbyte*) *((int*) (
-                    (byte*) hn + index * 16))), *((int*) ((byte*) hn + index * 16 + 12)), description, new string((sbyte*) *((int*) (
-                    (byte*) hn + index * 16 + 8))), (string) null);
+                if (hn[index].pszInsertText != null)
+                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(hn[index].pszText), hn[index].imageIndex, description, new string(hn[index].pszInsertText), (string) null);
                 else
-                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string((sbyte*) *((int*) (
-                    (byte*) hn + index * 16))), *((int*) ((byte*) hn + index * 16 + 12)), description);
+                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(hn[index].pszText), hn[index].imageIndex, description);
 
                 try
                 {
@@ -476,7 +473,7 @@ internal unsafe partial class Module1
         try
         {
             return ((global::System.Windows.Forms.ListBox) (
-                   (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).Items.Count);
+                   (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView)).Items.Count;
         }
         catch (Exception lSystemException)
         {
@@ -499,8 +496,8 @@ internal unsafe partial class Module1
         try
         {
             return((global::System.Windows.Forms.ListBox) (
-                    (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).
-                    SelectedItems.Count);
+                    (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView)).
+                    SelectedItems.Count;
         }
         catch (Exception lSystemException)
         {

@@ -4,27 +4,15 @@ using System.Windows.Forms;
 using Agilent.Vee.Vee2NetInterop;
 
 using Agilent.Vee.ObjectModel;
-using Agilent.Vee.AutomationProvider;
-using Vee.Transition;
-using Vee.Exceptions;
 
 using Agilent.Vee.Ide;
-using Agilent.Vee.Ide.EditorServices;
-using Agilent.Vee.Ide.ObjectModel;
-using Agilent.Vee.Ide.UIProvider;
 using Agilent.Vee.Ide.Services;
-using Agilent.Vee.Ide.Languages;
-using Agilent.Vee.Ide.Core;
-using Agilent.Vee.Ide.Services.Collaboration;
 
-using Agilent.Vee.Ide.VeemodeProvider;
-using Agilent.Vee.Ide.Core.EditorServices.Languages;
 
 using System.Diagnostics.CodeAnalysis;
 
 using Agilent.Vee.Services;
 
-using VeeMixLib;
 
 
 internal partial class Module1
