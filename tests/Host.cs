@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -24,6 +25,14 @@ unsafe class Native : IDisposable
         GCHandle h = GCHandle.Alloc(o);
         handles.Add(h);
         return GCHandle.ToIntPtr(h).ToPointer();
+    }
+
+    /// <summary>A new empty folder under the temp path.</summary>
+    public static string TempDir()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "VeeTests" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
     }
 
     public static string Take(sbyte* s)

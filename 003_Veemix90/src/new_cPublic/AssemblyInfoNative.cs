@@ -182,7 +182,7 @@ internal partial class Module1
 				using (RegistryKey subKey = versionKey.OpenSubKey(name))
 				{
 					uint lcid;
-					if (name == "HELPDIR")
+					if (string.Equals(name, "HELPDIR", StringComparison.OrdinalIgnoreCase))
 						pAssemblyInfo->pszAssemblyHelpDir = MarshalAndCopyStringToAnsi((string)subKey.GetValue(""));
 					else if (pAssemblyInfo->pszAssemblyFileName == null && uint.TryParse(name, System.Globalization.NumberStyles.HexNumber, null, out lcid))
 					{
