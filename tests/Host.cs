@@ -27,10 +27,18 @@ unsafe class Native : IDisposable
         return GCHandle.ToIntPtr(h).ToPointer();
     }
 
-    /// <summary>A new empty folder under the temp path.</summary>
+    static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "VeeTests");
+
+    static Native()
+    {
+        if (Directory.Exists(TempRoot))
+            Directory.Delete(TempRoot, true);
+    }
+
+    /// <summary>A new empty folder under the tests' temp folder, which the next run empties.</summary>
     public static string TempDir()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "VeeTests" + Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(TempRoot, Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         return dir;
     }
