@@ -43,6 +43,13 @@ unsafe class Native : IDisposable
         return dir;
     }
 
+    /// <summary>Registers a stand-in service as VEE's IDE does (null unregisters it) and hands it back.</summary>
+    public static T Register<T>(Type id, T service)
+    {
+        Agilent.Vee.Services.ServiceManager.Instance.AddService(id, service);
+        return service;
+    }
+
     public static string Take(sbyte* s)
     {
         string text = s == null ? null : new string(s);

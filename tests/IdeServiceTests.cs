@@ -13,16 +13,10 @@ public unsafe class IdeServiceTests : IDisposable
     readonly Native n = new Native();
     public void Dispose() => n.Dispose();
 
-    static T Add<T>(Type id, T service)
-    {
-        ServiceManager.Instance.AddService(id, service);
-        return service;
-    }
-
     [Fact]
     public void StatusBarPanelsAndMessages()
     {
-        StatusBar bar = Add(typeof(SStatusBar), new StatusBar());
+        StatusBar bar = Native.Register(typeof(SStatusBar), new StatusBar());
         SStatusBar_set_LocationPanelVisible(1);
         SStatusBar_set_ProgressBarVisible(1);
         SStatusBar_set_SizePanelVisible(0);
@@ -52,7 +46,7 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void StatusMessageIntoShortBufferAndNullMessage()
     {
-        StatusBar bar = Add(typeof(SStatusBar), new StatusBar());
+        StatusBar bar = Native.Register(typeof(SStatusBar), new StatusBar());
         SStatusBar_WriteStatus2(n.Str("Ready now"), 1);
         sbyte* buffer = stackalloc sbyte[4];
         Assert.Equal(9, SStatusBar_get_CurrentStatusMessage(buffer, 4));
@@ -66,7 +60,7 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void OutputWindowWritesToANamedPaneAndClears()
     {
-        OutputWindow output = Add(typeof(SOutputWindow), new OutputWindow());
+        OutputWindow output = Native.Register(typeof(SOutputWindow), new OutputWindow());
         OutputWindowPane build = output.CreatePane("Build"), debug = output.CreatePane("Debug");
         SOutputWindow_Write(n.Str("Build"), n.Str("a"));
         SOutputWindow_WriteLine(n.Str("Build"), n.Str("b"));
@@ -84,8 +78,8 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void SelectionAndPropertiesWindowEvents()
     {
-        TrackSelection track = Add(typeof(STrackSelection), new TrackSelection());
-        PropertiesWindow properties = Add(typeof(SPropertiesWindowInternal), new PropertiesWindow());
+        TrackSelection track = Native.Register(typeof(STrackSelection), new TrackSelection());
+        PropertiesWindow properties = Native.Register(typeof(SPropertiesWindowInternal), new PropertiesWindow());
         STrackSelection_RaiseSelectionChangedEvent();
         SPropertiesWindowInternal_RaiseUpdatePropertyDescriptorsEvent();
         SPropertiesWindowInternal_RaiseUpdateCarrierRClickContextPropertyEvent((void*)0x1234);
@@ -99,7 +93,7 @@ public unsafe class IdeServiceTests : IDisposable
     public void ApplicationAndSolutionEvents()
     {
         Project project = new Project();
-        IdeApplication app = Add(typeof(SApplication), new IdeApplication { Solution = new Solution { StartupProject = project } });
+        IdeApplication app = Native.Register(typeof(SApplication), new IdeApplication { Solution = new Solution { StartupProject = project } });
         app.SolutionPrintRequested += (s, call) => call.Answer = "page 1";
         SApplication_RaiseSolutionOpeningEvent();
         SApplication_RaiseSolutionOpenedEvent();
@@ -117,7 +111,7 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void UnknownModeCodesNoPrintTextAndNoStartupProject()
     {
-        IdeApplication app = Add(typeof(SApplication), new IdeApplication { Solution = new Solution() });
+        IdeApplication app = Native.Register(typeof(SApplication), new IdeApplication { Solution = new Solution() });
         Assert.True(SApplication_RaiseSolutionPrintRequestedEvent() == null);
         Assert.Throws<ArgumentException>(() => SApplication_ViewModeChanged(2));
         SSolution_RaiseExecutionModeChangedEvent(3);
@@ -130,7 +124,7 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void WebServerEvents()
     {
-        HttpServer server = Add(typeof(SHttpServer), new HttpServer());
+        HttpServer server = Native.Register(typeof(SHttpServer), new HttpServer());
         SHttpServer_RaiseStartedEvent();
         Assert.True(server.IsRunning);
         SHttpServer_RaiseProcessingWebRequestEvent(n.Str("12:00"), n.Str("lab"), n.Str("10.0.0.2"), n.Str("/panel"));
@@ -149,7 +143,7 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void UserSettingsWrittenAndReadBackPerSection()
     {
-        UserSettings settings = Add(typeof(SUserSettings), new UserSettings { VeeUserFolderPath = @"C:\Users\u\VEE", CurrentVersionHomeDir = @"C:\VEE", IsFirstTimeLaunching = true });
+        UserSettings settings = Native.Register(typeof(SUserSettings), new UserSettings { VeeUserFolderPath = @"C:\Users\u\VEE", CurrentVersionHomeDir = @"C:\VEE", IsFirstTimeLaunching = true });
         const UserSettingSection P = UserSettingSection.Preferences;
         settings.Write(P, "Exec", ExecutionMode.ComServerOnlyLocal);
         settings.Write(P, "Trigger", (Pref.TriggerMode)1);
@@ -189,7 +183,7 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void MissingUserSettingsAndShortBuffers()
     {
-        Add(typeof(SUserSettings), new UserSettings()).Write(UserSettingSection.General, "Last", "prog.vee");
+        Native.Register(typeof(SUserSettings), new UserSettings()).Write(UserSettingSection.General, "Last", "prog.vee");
         sbyte* missing = n.Str("Missing");
         Assert.Equal(0, SUserSettings_ReadBool(missing));
         Assert.True(SUserSettings_ReadPreferenceSettingBool(missing, true));
@@ -209,7 +203,7 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void ColourCodingTreeAndChangedDevices()
     {
-        ColorCodingSettings colors = Add(typeof(SColorCodingSettings), new ColorCodingSettings());
+        ColorCodingSettings colors = Native.Register(typeof(SColorCodingSettings), new ColorCodingSettings());
         SColorCodingSettings_SetInitialized(true);
         Assert.True(SColorCodingSettings_IsCCTreeViewInitialized());
         SColorCodingSettings_AddNode(n.Str("Devices"), n.Str("Root"), n.Str("Blue"), 3, 0, 0, 255);
@@ -237,9 +231,9 @@ public unsafe class IdeServiceTests : IDisposable
     [Fact]
     public void RecentlyUsedLists()
     {
-        MruList files = Add(typeof(SMruFiles), new MruList()), builtIn = Add(typeof(SMruBuiltInDotNetControls), new MruList());
-        MruList dotNet = Add(typeof(SMruDotNetControls), new MruList()), activeX = Add(typeof(SMruActiveXControls), new MruList());
-        MruList windows = Add(typeof(SMruWindowsInternal), new MruList());
+        MruList files = Native.Register(typeof(SMruFiles), new MruList()), builtIn = Native.Register(typeof(SMruBuiltInDotNetControls), new MruList());
+        MruList dotNet = Native.Register(typeof(SMruDotNetControls), new MruList()), activeX = Native.Register(typeof(SMruActiveXControls), new MruList());
+        MruList windows = Native.Register(typeof(SMruWindowsInternal), new MruList());
         SMruFiles_Add(n.Str("a.vee"), 1);
         SMruBuiltInDotNetControls_Add(n.Str("Grid"), n.Str("sel"), n.Str("x1"), n.Str("x2"));
         SMruDotNetControls_Add(n.Str("Chart"), n.Str("sel2"), n.Str("y1"), n.Str("y2"));

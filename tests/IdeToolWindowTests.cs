@@ -17,18 +17,12 @@ public unsafe class IdeToolWindowTests : IDisposable
 
     public void Dispose() => n.Dispose();
 
-    static T Register<T>(Type id, T service)
-    {
-        ServiceManager.Instance.AddService(id, service);
-        return service;
-    }
-
     [Fact]
     public void CallStackAndIdeCommands()
     {
-        CommandBarManager commands = Register(typeof(SCommandBarManager), new CommandBarManager());
-        CallStackWindow stack = Register(typeof(SCallStackWindow), new CallStackWindow());
-        Register(typeof(SApplication), new IdeApplication());
+        CommandBarManager commands = Native.Register(typeof(SCommandBarManager), new CommandBarManager());
+        CallStackWindow stack = Native.Register(typeof(SCallStackWindow), new CallStackWindow());
+        Native.Register(typeof(SApplication), new IdeApplication());
         SCallStackWindow_RequestAddOneItem(n.Str("Main/UserFunction1"), (void*)0x40, true);
         Assert.Equal(("Main/UserFunction1", (IntPtr)0x40, true), stack.Items.Single());
         SCallStackWindow_ShowCallStackWindow();
@@ -45,8 +39,8 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void ModalBehaviourAndInstrumentManagerMessageBoxes()
     {
-        ModalBehavior modal = Register(typeof(SModalBehavior), new ModalBehavior());
-        InstrumentManager im = Register(typeof(SInstrumentManagerInternal), new InstrumentManager());
+        ModalBehavior modal = Native.Register(typeof(SModalBehavior), new ModalBehavior());
+        InstrumentManager im = Native.Register(typeof(SInstrumentManagerInternal), new InstrumentManager());
         im.ShowMessageBox += (s, call) => call.Answer = 4;
         IModalBehaviorInternal_RaiseModalBehavoirChangedEvent(true);
         Assert.True(modal.IsModal);
@@ -60,9 +54,9 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void ProfilerProgramExplorerAndLxiBrowser()
     {
-        Profiler profiler = Register(typeof(SProfilerInternal), new Profiler());
-        ProgramExplorer explorer = Register(typeof(SProgramExplorerInternal), new ProgramExplorer());
-        LxiWebBrowser lxi = Register(typeof(SLxiWebBrowserWindow), new LxiWebBrowser());
+        Profiler profiler = Native.Register(typeof(SProfilerInternal), new Profiler());
+        ProgramExplorer explorer = Native.Register(typeof(SProgramExplorerInternal), new ProgramExplorer());
+        LxiWebBrowser lxi = Native.Register(typeof(SLxiWebBrowserWindow), new LxiWebBrowser());
         SProfilerInternal_SetProfilerData(n.Str("12 ms"), 1, 2, 3, (void*)5);
         SProfilerInternal_SetProfilerData(n.Str("UF2"), 2, 0, 0, (void*)6);
         Assert.Equal(("12 ms", 3, (IntPtr)5), profiler.Data[(1, 2)]);
@@ -81,7 +75,7 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void FobCategoryTreeByNameAndKey()
     {
-        FunctionObjectBrowser fob = Register(typeof(SFOBInternal), new FunctionObjectBrowser());
+        FunctionObjectBrowser fob = Native.Register(typeof(SFOBInternal), new FunctionObjectBrowser());
         SFOBInternal_AddRootToCategory(n.Str("Functions"), n.Str("1"), n.Str("fn.bmp"), true);
         void* root = SFOBInternal_GetRootInCategoryByName(n.Str("Functions"));
         void* sameRoot = SFOBInternal_GetRootInCategoryByKey(1);
@@ -106,7 +100,7 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void FobFunctionListDescriptionsButtonsTitleAndMessages()
     {
-        FunctionObjectBrowser fob = Register(typeof(SFOBInternal), new FunctionObjectBrowser());
+        FunctionObjectBrowser fob = Native.Register(typeof(SFOBInternal), new FunctionObjectBrowser());
         fob.Activated = true;
         fob.ContextMenuIsClicked += (s, call) => call.Answer = true;
         SFOBInternal_BeginAddAllToFunctionList();
@@ -137,8 +131,8 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void FobRefreshesOnlyWhenActiveAndChecksItsNodes()
     {
-        FunctionObjectBrowser fob = Register(typeof(SFOBInternal), new FunctionObjectBrowser());
-        WindowManager windows = Register(typeof(SWindowManager), new WindowManager());
+        FunctionObjectBrowser fob = Native.Register(typeof(SFOBInternal), new FunctionObjectBrowser());
+        WindowManager windows = Native.Register(typeof(SWindowManager), new WindowManager());
         SFOBInternal_RefreshFob();
         ToolWindow window = windows.ToolWindows.Add(ToolWindowId.FunctionAndObjectBrowserWindow);
         SFOBInternal_RefreshFob();
@@ -157,7 +151,7 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void FindResults()
     {
-        FindResults find = Register(typeof(SFindResultsInternal), new FindResults());
+        FindResults find = Native.Register(typeof(SFindResultsInternal), new FindResults());
         SFindResultsInternal_SetName(n.Str("Counter"));
         SFindResultsInternal_SetScope(n.Str("Main"));
         SFindResultsInternal_SetIsAdvance(true);
@@ -174,7 +168,7 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void WindowManagerHandleToolWindowsViewAndTitle()
     {
-        WindowManager windows = Register(typeof(SWindowManager), new WindowManager());
+        WindowManager windows = Native.Register(typeof(SWindowManager), new WindowManager());
         using (Form main = new Form())
         {
             windows.MainWindow = main;
@@ -193,7 +187,7 @@ public unsafe class IdeToolWindowTests : IDisposable
     [Fact]
     public void DebuggerBreakpointsRunCountsSymbolsAndMessages()
     {
-        VeeDebugger debugger = Register(typeof(SDebugger), new VeeDebugger());
+        VeeDebugger debugger = Native.Register(typeof(SDebugger), new VeeDebugger());
         SDebugger_ActivateBreakpoint(3);
         SDebugger_ActivateBreakpoint(5);
         SDebugger_DeactivateBreakpoint(3);

@@ -32,8 +32,6 @@ namespace Agilent.Vee.UIControls
             ViewId = viewId;
             ParentHandle = parentHandle;
             TextOnly = textOnly;
-            IsModal = isModal;
-            IgnoreInput = ignoreInput;
             ScrollBars = showHScrollBar ? RichTextBoxScrollBars.Both : RichTextBoxScrollBars.Vertical;
             SetBounds(x, y, width, height);
         }
@@ -41,8 +39,6 @@ namespace Agilent.Vee.UIControls
         public IntPtr ViewId { get; }
         public IntPtr ParentHandle { get; }
         public bool TextOnly { get; }
-        public bool IsModal { get; }
-        public bool IgnoreInput { get; }
         public bool IsOldStyle { get; set; }
         public string VeeModel { get; private set; }
         public string RenderedText { get; private set; }
@@ -184,8 +180,6 @@ namespace Agilent.Vee.UIControls
             ViewId = viewId;
             ParentHandle = parentHandle;
             TextOnly = textOnly;
-            IsModal = isModal;
-            IgnoreInput = ignoreInput;
             ScrollBarType = showHScrollBar ? ScrollBarType.Both : ScrollBarType.Vertical;
             SetBounds(x, y, width, height);
         }
@@ -193,8 +187,6 @@ namespace Agilent.Vee.UIControls
         public IntPtr ViewId { get; }
         public IntPtr ParentHandle { get; }
         public bool TextOnly { get; }
-        public bool IsModal { get; }
-        public bool IgnoreInput { get; }
     }
 
     public class DotNetScpiEditBox : SyntaxEditor
