@@ -29,15 +29,11 @@ namespace Agilent.Vee.UIControls
         public DotNetTextBox(IntPtr viewId, IntPtr parentHandle, int x, int y, int width, int height,
             bool showHScrollBar, bool textOnly, bool isModal, bool ignoreInput)
         {
-            ViewId = viewId;
-            ParentHandle = parentHandle;
             TextOnly = textOnly;
             ScrollBars = showHScrollBar ? RichTextBoxScrollBars.Both : RichTextBoxScrollBars.Vertical;
             SetBounds(x, y, width, height);
         }
 
-        public IntPtr ViewId { get; }
-        public IntPtr ParentHandle { get; }
         public bool TextOnly { get; }
         public bool IsOldStyle { get; set; }
         public string VeeModel { get; private set; }
@@ -81,16 +77,12 @@ namespace Agilent.Vee.UIControls
 
         public DotNetListView(IntPtr viewId, IntPtr parentHandle, int x, int y, int width, int height, bool showHScrollBar)
         {
-            ViewId = viewId;
-            ParentHandle = parentHandle;
             SelectionMode = SelectionMode.MultiExtended;
             HorizontalScrollbar = showHScrollBar;
             SetBounds(x, y, width, height);
             BuildColors();
         }
 
-        public IntPtr ViewId { get; }
-        public IntPtr ParentHandle { get; }
         public bool ReadOnly { get; set; }
         public int DefaultItemIndex { get; set; } = -1;
         public int LastHighlightItem { get; private set; } = -1;
@@ -177,15 +169,11 @@ namespace Agilent.Vee.UIControls
         public DotNetFormulaBox(IntPtr viewId, IntPtr parentHandle, int x, int y, int width, int height,
             bool showHScrollBar, bool textOnly, bool isModal, bool ignoreInput)
         {
-            ViewId = viewId;
-            ParentHandle = parentHandle;
             TextOnly = textOnly;
             ScrollBarType = showHScrollBar ? ScrollBarType.Both : ScrollBarType.Vertical;
             SetBounds(x, y, width, height);
         }
 
-        public IntPtr ViewId { get; }
-        public IntPtr ParentHandle { get; }
         public bool TextOnly { get; }
     }
 
