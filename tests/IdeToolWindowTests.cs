@@ -57,10 +57,11 @@ public unsafe class IdeToolWindowTests : IDisposable
         Profiler profiler = Native.Register(typeof(SProfilerInternal), new Profiler());
         ProgramExplorer explorer = Native.Register(typeof(SProgramExplorerInternal), new ProgramExplorer());
         LxiWebBrowser lxi = Native.Register(typeof(SLxiWebBrowserWindow), new LxiWebBrowser());
-        SProfilerInternal_SetProfilerData(n.Str("12 ms"), 1, 2, 3, (void*)5);
+        // A heap pointer as the tag: the engine's int carries its low 32 bits back.
+        SProfilerInternal_SetProfilerData(n.Str("12 ms"), 1, 2, 3, (void*)0xAAAAF6A0ADD0);
         SProfilerInternal_SetProfilerData(n.Str("UF2"), 2, 0, 0, (void*)6);
-        Assert.Equal(("12 ms", 3, (IntPtr)5), profiler.Data[(1, 2)]);
-        SProfilerInternal_RemoveProfilerData(5);
+        Assert.Equal(("12 ms", 3, (IntPtr)0xAAAAF6A0ADD0), profiler.Data[(1, 2)]);
+        SProfilerInternal_RemoveProfilerData(unchecked((int)0xAAAAF6A0ADD0));
         Assert.Equal(new[] { (2, 0) }, profiler.Data.Keys.Select(k => (k.Row, k.Column)));
         SProfilerInternal_UpdateProfilerState();
         SProfilerInternal_HighlightLastSelectedItem();

@@ -417,7 +417,8 @@ namespace Agilent.Vee.Ide.Services
         public int ShowMessageBox(string message, string title, int buttons, int icon, int defaultButton) => ShowMessage(MessageBoxShown, message, title, buttons, icon, defaultButton);
     }
 
-    // Profiler cells by (row, column); RemoveProfilerData drops the cells of that user function tag; the rest is logged.
+    // Profiler cells by (row, column); RemoveProfilerData drops the cells of that user function tag (its low 32 bits, as the
+    // engine's int carries it); the rest is logged.
     public class Profiler : CallRecorder, IProfilerInternal
     {
         public Dictionary<(int Row, int Column), (string Data, int Image, IntPtr Tag)> Data { get; } = new Dictionary<(int Row, int Column), (string Data, int Image, IntPtr Tag)>();
@@ -426,7 +427,7 @@ namespace Agilent.Vee.Ide.Services
         {
             foreach (var cell in new List<(int Row, int Column)>(Data.Keys))
             {
-                if (Data[cell].Tag.ToInt64() == tag)
+                if ((int)Data[cell].Tag.ToInt64() == tag)
                 {
                     Data.Remove(cell);
                 }
