@@ -32,6 +32,11 @@ public unsafe class ControlTests
         public bool[] Flags { get; set; } = { true, false };
     }
 
+    public class PanelAddin : Panel
+    {
+        public PanelAddin() => BackColor = Color.Teal;
+    }
+
     static T Target<T>(void* handle) => (T)GCHandle.FromIntPtr((IntPtr)handle).Target;
 
     static void* CreateAddinHost(Native n) =>
@@ -327,6 +332,10 @@ public unsafe class ControlTests
             Module1.SetSize(host, 40, 30);
             Module1.SetSize(host, 0, 10);
             Assert.Equal(new Size(40, 30), Image.FromHbitmap((IntPtr)Module1.EvoPrintToBitmap(host)).Size);
+            void* panelHost = Module1.EvoHostControlCreate(n.Str(typeof(PanelAddin).FullName), n.Str(typeof(PanelAddin).Assembly.Location));
+            Module1.SetSize(panelHost, 20, 10);
+            Assert.Equal(Color.Teal.ToArgb(), Image.FromHbitmap((IntPtr)Module1.EvoPrintToBitmap(panelHost)).GetPixel(10, 5).ToArgb());
+            Module1.ReleaseDotNetObject(panelHost);
             Module1.SetObjectData(host, n.Str("state=1"));
             Module1.SetObjectData(host, null);
             Assert.Equal("state=1", Native.Take(Module1.GetObjectData(host)));

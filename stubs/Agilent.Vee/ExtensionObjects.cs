@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 
 namespace Agilent.Vee.ActiveDocView
 {
@@ -89,7 +90,9 @@ namespace Agilent.Vee.ActiveDocView
 
         public Bitmap RenderToBitmap()
         {
-            return new Bitmap(Size.Width, Size.Height);
+            var bitmap = new Bitmap(Size.Width, Size.Height);
+            (Addin as Control)?.DrawToBitmap(bitmap, new Rectangle(Point.Empty, Size));
+            return bitmap;
         }
 
         public void AddedTerminalEvent(string name, int pinType)
