@@ -25,14 +25,20 @@ namespace Vee.Samples
 public unsafe class AssemblyTests
 {
     // Dep<id>.dll (public Dep.Inner.Base) and User<id>.dll (public Derived : Base) saved in dir; returns User's path.
+    // With a type library GUID, Dep is that type library's interop assembly.
     // Emitted in a domain of its own: a dynamic assembly left in this one would answer to the saved one's name.
     public class Emitter : MarshalByRefObject
     {
-        public string Pair(string dir)
+        public string Pair(string dir, string typeLibGuid)
         {
             string id = Guid.NewGuid().ToString("N");
             Func<string, AssemblyBuilder> define = name => AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name + id), AssemblyBuilderAccess.Save, dir);
             AssemblyBuilder dep = define("Dep"), user = define("User");
+            if (typeLibGuid != null)
+            {
+                dep.SetCustomAttribute(new CustomAttributeBuilder(typeof(GuidAttribute).GetConstructor(new[] { typeof(string) }), new object[] { typeLibGuid }));
+                dep.SetCustomAttribute(new CustomAttributeBuilder(typeof(ImportedFromTypeLibAttribute).GetConstructor(new[] { typeof(string) }), new object[] { "Sample" }));
+            }
             Type b = dep.DefineDynamicModule("Dep" + id + ".dll").DefineType("Dep.Inner.Base", TypeAttributes.Public).CreateType();
             user.DefineDynamicModule("User" + id + ".dll").DefineType("Derived", TypeAttributes.Public, b).CreateType();
             dep.Save("Dep" + id + ".dll");
@@ -41,12 +47,12 @@ public unsafe class AssemblyTests
         }
     }
 
-    static string EmitPair(string dir)
+    static string EmitPair(string dir, string typeLibGuid = null)
     {
         AppDomain domain = AppDomain.CreateDomain("Emit", null, AppDomain.CurrentDomain.SetupInformation);
         try
         {
-            return ((Emitter)domain.CreateInstanceAndUnwrap(typeof(Emitter).Assembly.FullName, typeof(Emitter).FullName)).Pair(dir);
+            return ((Emitter)domain.CreateInstanceAndUnwrap(typeof(Emitter).Assembly.FullName, typeof(Emitter).FullName)).Pair(dir, typeLibGuid);
         }
         finally
         {
@@ -273,7 +279,7 @@ public unsafe class AssemblyTests
     {
         try
         {
-            using (RegistryKey typeLib = Registry.CurrentUser.CreateSubKey(@"Software\VeeTests\{0B1E5A6C-0000-4000-8000-000000000001}"))
+            using (RegistryKey typeLib = Registry.ClassesRoot.CreateSubKey(@"TypeLib\{0B1E5A6C-0000-4000-8000-000000000001}"))
             using (RegistryKey version = typeLib.CreateSubKey("1.a"))
             {
                 version.SetValue("", "Sample Library");
@@ -288,11 +294,19 @@ public unsafe class AssemblyTests
                     + new string(info.pszDisplayName) + "|" + new string(info.pszInteropAssemblyFileName) + "|" + new string(info.pszAssemblyFileName) + "|" + new string(info.pszAssemblyHelpDir));
                 Assert.False(Module1.getBasicInteropAssemblyInfoFromRegKey(typeLib, &info, 1));
                 Module1.freeAssemblyInfoGuts(&info);
+
+                // An assembly that references the type library's interop assembly finds its registration.
+                tagASSEMBLYINFO* user = Module1.getBasicAssemblyInfoFromFile(EmitPair(Native.TempDir(), "0B1E5A6C-0000-4000-8000-000000000001"));
+                Assert.True(Module1.getAdvancedAssemblyInfo(user, true));
+                tagASSEMBLYINFO* refs = Module1.getIndirectlyReferencedAssemblyInfos(user, true);
+                Assert.Equal("{0B1E5A6C-0000-4000-8000-000000000001}|Sample Library", new string(refs->pszGuid) + "|" + new string(refs->pszDescription));
+                Module1.freeAssemblyInfoList(refs);
+                Module1.freeAssemblyInfo(user);
             }
         }
         finally
         {
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\VeeTests");
+            Registry.ClassesRoot.DeleteSubKeyTree(@"TypeLib\{0B1E5A6C-0000-4000-8000-000000000001}");
         }
     }
 
@@ -312,13 +326,16 @@ public unsafe class AssemblyTests
             Assert.Equal("Decl", Native.Take(Module1.DotNetObjGetTypeName(n.Str("Decl"), n.Str("Refl"), null, null)));
             Assert.True(Module1.CastComObjToDotNetObj((IUnknown*)text, stringType));
             Assert.False(Module1.CastComObjToDotNetObj((IUnknown*)text, streamType));
-            IUnknown* unknown = Module1.GetIUnknownFromDotNetType(stringType);
-            Assert.Same(typeof(string), Marshal.GetObjectForIUnknown((IntPtr)unknown));
-            Marshal.Release((IntPtr)unknown);
+            IUnknown* unknown = Module1.GetIUnknownFromDotNetType(stringType), objectUnknown = Module1.GetIUnknownFromDotNetType(n.Handle(typeof(object)));
+            Assert.True(Module1.IsConvertToClrTypeSupported(unknown, true));
+            Assert.False(Module1.IsConvertToClrTypeSupported(objectUnknown, true));
+            Module1.ReleaseWWGCHandlePointer(unknown);
+            Module1.ReleaseWWGCHandlePointer(objectUnknown);
             Assert.True(Module1.GetIUnknownFromDotNetType(null) == null);
 
             Assert.True(Module1.ShowDotNetObjPropertyDialog(text, n.Str("myText")));
-            Assert.Equal("myText", vee2Net.ShownPropertyDialogs.Last());
+            Assert.Equal(((object)"text", "myText"), vee2Net.ShownPropertyDialogs.Last());
+            Assert.False(Module1.ShowDotNetObjPropertyDialog(n.Handle(null), n.Str("none")));
             Assert.False(Module1.ShowDotNetObjPropertyDialog(null, n.Str("x")));
 
             Button button = new Button { Size = new Size(30, 20) };

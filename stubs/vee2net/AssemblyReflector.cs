@@ -101,8 +101,10 @@ public class AssemblyReflector : MarshalByRefObject
         var mai = new ManagedAssemblyInfo { Name = a.GetName().Name, DisplayName = a.FullName, FileName = file };
         mai.Description = new[] { Attr(a, typeof(AssemblyDescriptionAttribute)), Attr(a, typeof(AssemblyTitleAttribute)) }.FirstOrDefault(s => !string.IsNullOrEmpty(s));
         mai.IsPrimaryInterop = Attr(a, typeof(PrimaryInteropAssemblyAttribute)) != null;
-        if (mai.IsPrimaryInterop || Attr(a, typeof(ImportedFromTypeLibAttribute)) != null)
-            mai.Guid = Attr(a, typeof(GuidAttribute));
+        string guid = Attr(a, typeof(GuidAttribute));
+        // Type libraries are registered under the braced form of their GUID.
+        if ((mai.IsPrimaryInterop || Attr(a, typeof(ImportedFromTypeLibAttribute)) != null) && guid != null)
+            mai.Guid = "{" + guid + "}";
         return mai;
     }
 

@@ -13,8 +13,8 @@ namespace Agilent.Vee.Vee2NetInterop
         AssemblyReflector reflector;
         XMLDocParser docParser;
 
-        // Names of the objects whose property dialog was asked for, in order.
-        public List<string> ShownPropertyDialogs { get; } = new List<string>();
+        // The objects whose property dialog was asked for, with their names, in order.
+        public List<(object Target, string Name)> ShownPropertyDialogs { get; } = new List<(object Target, string Name)>();
         public bool ControlDesignMode { get; private set; }
 
         static object Target(IntPtr handle) => AssemblyReflector.Target(handle);
@@ -35,7 +35,7 @@ namespace Agilent.Vee.Vee2NetInterop
             return (h == IntPtr.Zero ? null : Target(h)?.GetType().FullName) ?? declaredType;
         }
 
-        public IntPtr GetIUnknownFromType(IntPtr typeHandle) => Marshal.GetIUnknownForObject((Type)Target(typeHandle));
+        public IntPtr GetIUnknownFromType(IntPtr typeHandle) => AssemblyReflector.NewHandle((Type)Target(typeHandle));
 
         public bool CastComObjToDotNetObj(IntPtr unknown, IntPtr typeHandle) => CompareTypeWithNativeInterface(typeHandle, unknown, IntPtr.Zero);
 
@@ -49,7 +49,10 @@ namespace Agilent.Vee.Vee2NetInterop
 
         public bool ShowPropertyDialog(IntPtr objHandle, string name)
         {
-            ShownPropertyDialogs.Add(name);
+            object o = Target(objHandle);
+            if (o == null)
+                return false;
+            ShownPropertyDialogs.Add((o, name));
             return true;
         }
 
