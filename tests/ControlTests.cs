@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -292,21 +293,42 @@ public unsafe class ControlTests
         }
     }
 
+    public class Ticker
+    {
+        public event EventHandler Tick;
+        public event Action<int, string> Overflow;
+        public void Raise(int count)
+        {
+            Tick?.Invoke(this, EventArgs.Empty);
+            Overflow?.Invoke(count, "over");
+        }
+    }
+
     [Fact]
-    public void EventSinkConnectsHandlers()
+    public void EventSinkHearsTheObjectsEventsWhileConnected()
     {
         using (Native n = new Native())
         {
-            sbyte** names = stackalloc sbyte*[] { n.Str("Click"), n.Str("Tick") };
-            void* sink = Module1.dotNetEventNew(n.Str("timer"), (void*)5, (void*)6, (void*)7, 2, names);
+            Ticker ticker = new Ticker();
+            sbyte** names = stackalloc sbyte*[] { n.Str("Tick"), n.Str("Overflow"), n.Str("NoSuchEvent") };
+            void* sink = Module1.dotNetEventNew(n.Str("timer"), (void*)5, (void*)6, n.Handle(ticker), 1, names);
             var e = Target<DotNetEvent>(sink);
-            Assert.Equal(("timer", (IntPtr)5, (IntPtr)6, (IntPtr)7), (e.VarName, e.NPortId, e.AssemTypeInfo, e.ObjectHandle));
+            Assert.Equal(("timer", (IntPtr)5, (IntPtr)6), (e.VarName, e.NPortId, e.AssemTypeInfo));
+            ticker.Raise(1);
             Assert.True(Module1.dotNetEventConnect(sink) && e.Connected);
-            Assert.True(Module1.dotNetEventAddEventHandlers(n.Str("timer2"), sink, 1, names + 1));
-            Assert.True(Module1.dotNetEventDisconnect(n.Str("Click"), sink));
-            Assert.Equal("timer2", e.VarName);
-            Assert.Equal(new[] { "Tick", "Tick" }, e.HandlerNames);
+            Assert.True(Module1.dotNetEventAddEventHandlers(n.Str("timer2"), sink, 2, names + 1));
+            var heard = new List<string>();
+            e.Fired += (sender, call) => heard.Add(call.Name);
+            ticker.Raise(7);
+            Assert.Equal(new[] { "Tick", "Overflow" }, heard);
+            Assert.Equal(new object[] { "timer2", new object[] { ticker, EventArgs.Empty } }, e.Calls[0].Args);
+            Assert.Equal(new object[] { "timer2", new object[] { 7, "over" } }, e.Calls[1].Args);
+            Assert.True(Module1.dotNetEventDisconnect(n.Str("Tick"), sink));
+            ticker.Raise(8);
+            Assert.Equal(new[] { "Tick", "Overflow", "Overflow" }, heard);
             Module1.dotNetEventDelete(sink);
+            ticker.Raise(9);
+            Assert.Equal(3, e.Calls.Count);
             Assert.True(e.Disposed && !e.Connected);
             Module1.ReleaseWWGCHandlePointer(sink);
             Assert.Throws<ArgumentNullException>(() => Module1.dotNetEventConnect(null));

@@ -3,8 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
+using Agilent.Vee.Services;
 using Agilent.Vee.Win32Interop;
 
 namespace Agilent.Vee.UIControls
@@ -204,9 +208,13 @@ namespace Agilent.Vee.UIControls
         public IntPtr XyDisplay { get; }
     }
 
-    // Event sink for a .NET object's events: keeps the handler names and the connection state only.
-    public class DotNetEvent : IDisposable
+    // Event sink for a .NET object's events. The object is behind ObjectHandle (a GCHandle); while connected, each handler
+    // name that names one of its public events is subscribed (other names are skipped). A firing, which VEE's engine would
+    // hear, is recorded in Calls (the event's name; the variable name and the event's arguments) and raised as Fired.
+    public class DotNetEvent : CallRecorder, IDisposable
     {
+        readonly Dictionary<string, Delegate> subscribed = new Dictionary<string, Delegate>();
+
         public DotNetEvent(string varName, IntPtr nportId, IntPtr assemTypeInfo, IntPtr objectHandle, int handlerCount, string[] handlerNames)
         {
             NPortId = nportId;
@@ -222,18 +230,63 @@ namespace Agilent.Vee.UIControls
         public List<string> HandlerNames { get; } = new List<string>();
         public bool Connected { get; private set; }
         public bool Disposed { get; private set; }
+        public event EventHandler<ServiceCall> Fired;
 
-        public void Connect() => Connected = true;
-        public void Disconnect(string handlerName) => HandlerNames.Remove(handlerName);
+        object Source => GCHandle.FromIntPtr(ObjectHandle).Target;
+
+        public void Connect()
+        {
+            Connected = true;
+            HandlerNames.ForEach(Subscribe);
+        }
+
+        public void Disconnect(string handlerName)
+        {
+            HandlerNames.Remove(handlerName);
+            Unsubscribe(handlerName);
+        }
 
         public void AddEventHandlers(string varName, int handlerCount, string[] handlerNames)
         {
             VarName = varName;
             HandlerNames.AddRange(handlerNames.Take(handlerCount));
+            if (Connected)
+            {
+                HandlerNames.ForEach(Subscribe);
+            }
         }
+
+        // A handler of the event's own delegate type that passes its arguments on to OnFired.
+        void Subscribe(string name)
+        {
+            EventInfo info = Source.GetType().GetEvent(name);
+            if (info == null || subscribed.ContainsKey(name))
+            {
+                return;
+            }
+            ParameterExpression[] parameters = info.EventHandlerType.GetMethod("Invoke").GetParameters()
+                .Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+            Expression call = Expression.Call(Expression.Constant(this), ((Action<string, object[]>)OnFired).Method, Expression.Constant(name),
+                Expression.NewArrayInit(typeof(object), parameters.Select(p => Expression.Convert(p, typeof(object)))));
+            Delegate handler = Expression.Lambda(info.EventHandlerType, call, parameters).Compile();
+            info.AddEventHandler(Source, handler);
+            subscribed[name] = handler;
+        }
+
+        void Unsubscribe(string name)
+        {
+            if (subscribed.TryGetValue(name, out Delegate handler))
+            {
+                Source.GetType().GetEvent(name).RemoveEventHandler(Source, handler);
+                subscribed.Remove(name);
+            }
+        }
+
+        void OnFired(string eventName, object[] args) => Record(Fired, new object[] { VarName, args }, null, eventName);
 
         public void Dispose()
         {
+            subscribed.Keys.ToList().ForEach(Unsubscribe);
             Connected = false;
             Disposed = true;
         }
