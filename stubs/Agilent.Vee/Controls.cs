@@ -252,7 +252,7 @@ namespace Agilent.Vee.UIControls
             HandlerNames.AddRange(handlerNames.Take(handlerCount));
             if (Connected)
             {
-                HandlerNames.ForEach(Subscribe);
+                Connect();
             }
         }
 
