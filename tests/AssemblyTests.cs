@@ -302,6 +302,16 @@ public unsafe class AssemblyTests
                 Assert.Equal("{0B1E5A6C-0000-4000-8000-000000000001}|Sample Library", new string(refs->pszGuid) + "|" + new string(refs->pszDescription));
                 Module1.freeAssemblyInfoList(refs);
                 Module1.freeAssemblyInfo(user);
+
+                // One whose type library is not registered keeps what its interop assembly tells.
+                string dir = Native.TempDir(), file = EmitPair(dir, "0B1E5A6C-0000-4000-8000-000000000002");
+                string dep = Path.Combine(dir, Path.GetFileName(file).Replace("User", "Dep"));
+                user = Module1.getBasicAssemblyInfoFromFile(file);
+                Assert.True(Module1.getAdvancedAssemblyInfo(user, true));
+                refs = Module1.getIndirectlyReferencedAssemblyInfos(user, true);
+                Assert.Equal(AssemblyName.GetAssemblyName(dep).FullName + "|" + dep, new string(refs->pszDisplayName) + "|" + new string(refs->pszInteropAssemblyFileName));
+                Module1.freeAssemblyInfoList(refs);
+                Module1.freeAssemblyInfo(user);
             }
         }
         finally

@@ -537,9 +537,16 @@ internal partial class Module1
 						rKey.Close();
 					}
 
-					freeAssemblyInfo(newAssemblyInfo);
+					if (pCopyAssemblyInfo->pszGuid != null)
+					{
+						freeAssemblyInfo(newAssemblyInfo);
 
-					newAssemblyInfo = pCopyAssemblyInfo;
+						newAssemblyInfo = pCopyAssemblyInfo;
+					}
+					else
+					{
+						freeAssemblyInfo(pCopyAssemblyInfo);
+					}
 				}
 
 				if (newAssemblyInfo != null)
