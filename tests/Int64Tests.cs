@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 public unsafe class Int64Tests
@@ -45,8 +47,38 @@ public unsafe class Int64Tests
             Assert.Equal(1, Module1.SC_StrtoInt64(text, &next, &value, &len));
             Assert.Equal(420, value);
             Assert.Equal(6, len);
+            Assert.True(next == text + 6);
             Assert.Equal("  42e1 rest", new string(text));
             Assert.Equal(0, Module1.SC_StrtoInt64(n.Str("9e99"), &next, &value, &len));
+            // An empty string ends at its terminating zero, whatever follows it.
+            sbyte* empty = n.Str("\0 7");
+            Assert.Equal(0, Module1.SC_StrtoInt64(empty, &next, &value, &len));
+            Assert.True(value == 0 && next == empty);
+        }
+    }
+
+    [Fact]
+    public void NumbersReadTheSameUnderACommaDecimalCulture()
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(1500, Parse((s, r) => Module1.StrtoInt64((sbyte*)s, (long*)r), "1.5k"));
+            using (Native n = new Native())
+            {
+                sbyte* next;
+                long value;
+                int len;
+                Assert.Equal(1, Module1.SC_StrtoInt64(n.Str("2.5e1"), &next, &value, &len));
+                Assert.Equal(25, value);
+            }
+            Assert.Equal(Math.Sin(7 - 2 * Math.PI), Module1.Int64TrigFunc(26, 7), 9);
+            Assert.Equal(Math.Log(2.0) + Math.Log(1e12), Module1.Int64TrigFunc(39, 1000000000000), 6);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
         }
     }
 

@@ -168,7 +168,7 @@ internal partial class Module1
 		string text = new string(ptr);
 		bool flag = true;
 		decimal value = default(decimal);
-		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, null, out value);
+		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out value);
 		decimal other = Convert.ToDecimal(num3);
 		value = value * other;
 		if (!flag2)
@@ -281,7 +281,7 @@ internal partial class Module1
 		int result = 1;
 		*value = 0L;
 		*next = ptr2;
-		while (*ptr2 <= 32)
+		while (*ptr2 != 0 && *ptr2 <= 32)
 		{
 			sbyte* ptr4 = ptr2;
 			sbyte* ptr5 = ptr3;
@@ -361,6 +361,7 @@ internal partial class Module1
 				}
 			}
 		}
+		*next = ptr2;
 		num3 = *ptr2;
 		*ptr2 = 0;
 		*len = (int)strlen(ptr);
@@ -369,7 +370,7 @@ internal partial class Module1
 		ptr20[*len] = 0;
 		string text = new string(ptr20);
 		decimal value2 = default(decimal);
-		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, null, out value2);
+		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out value2);
 		if (!flag2)
 		{
 			result = 0;
@@ -395,7 +396,7 @@ internal partial class Module1
 	internal static double ReduceAngle(long a64)
 	{
 		int num = 2;
-		decimal d = decimal.Parse("3.1415926535897932384626433832795");
+		decimal d = decimal.Parse("3.1415926535897932384626433832795", CultureInfo.InvariantCulture);
 		decimal d2 = ((decimal)num) * d;
 		decimal num2 = Convert.ToDecimal(a64);
 		decimal result2 = num2 / d2;
@@ -426,7 +427,7 @@ internal partial class Module1
 
 	internal static double LogLargeDecimal(decimal a64)
 	{
-		decimal value = decimal.Parse("3037000499.9760496922867524030306");
+		decimal value = decimal.Parse("3037000499.9760496922867524030306", CultureInfo.InvariantCulture);
 		decimal d = a64 / value;
 		return Math.Log(Convert.ToDouble(value)) + Math.Log(Convert.ToDouble(d));
 	}
