@@ -38,11 +38,11 @@ internal partial class Module1
 		assemblyReflector = vee2Net.GetAssemblyReflector();
 		try
 		{
-            alAssemBIs = assemblyReflector.QueryAssemblyBrowseInfo((IntPtr)(pAssemTypeInfo->pvGCHandleToType));
+            alAssemBIs = assemblyReflector.QueryAssemblyBrowseInfo((IntPtr)(pAssemTypeInfo->pGCHandle));
 		}
 		catch (Exception e)
 		{
-			VeerunNativeMethods.addCautionInfo("Type: " + new String(pAssemTypeInfo->pszDecoratedAssemblyName));
+			VeerunNativeMethods.addCautionInfo("Type: " + new String(pAssemTypeInfo->pszTypeName));
 			VeerunNativeMethods.addCautionInfo("");
 			VeerunNativeMethods.addCautionInfo(e.GetType().FullName);
 			VeerunNativeMethods.addCautionInfo("");
@@ -106,7 +106,7 @@ internal partial class Module1
 		{
 			string strMessage = e.Message;
 			string strException = e.GetType().FullName;
-			string strTypeAndMember = "Type: " + new String(pAssemblyTypeInfo->pszDecoratedAssemblyName) + ", Member: " + 
+			string strTypeAndMember = "Type: " + new String(pAssemblyTypeInfo->pszTypeName) + ", Member: " + 
 				new string(pAssemblyBI->pszDecoratedName);
 			VeerunNativeMethods.addCautionInfo(strTypeAndMember);
 			VeerunNativeMethods.addCautionInfo("");
@@ -117,7 +117,7 @@ internal partial class Module1
 		}
 		if ((pAssemblyBI->bi & tagBROWSEKIND.BROWSEKIND_CONSTRUCTOR) != 0)
 		{
-			String valueName = new string(pAssemblyTypeInfo->pszDecoratedAssemblyName);
+			String valueName = new string(pAssemblyTypeInfo->pszTypeName);
 			String enumValueName = null;
 			int idx = valueName.LastIndexOf('+');
 			if (idx >= 0)
@@ -229,7 +229,7 @@ internal partial class Module1
 		{
 			string strMessage = e.Message;
 			string strException = e.GetType().FullName;
-			string strTypeAndMember = "Type: " + new String(pAssemTypeInfo->pszDecoratedAssemblyName) + ", Member: " + 
+			string strTypeAndMember = "Type: " + new String(pAssemTypeInfo->pszTypeName) + ", Member: " + 
 				new string(pAssemBI->pszDecoratedName);
 			VeerunNativeMethods.addCautionInfo(strTypeAndMember);
 			VeerunNativeMethods.addCautionInfo("");
@@ -260,11 +260,11 @@ internal partial class Module1
 		string filename;
 		if (pAssemblyInfo->pszGuid != null)
 		{
-			filename = new string(pAssemblyInfo->pszShortAssemblyFile);
+			filename = new string(pAssemblyInfo->pszInteropAssemblyFileName);
 		}
 		else
 		{
-			filename = new string(pAssemblyInfo->pszAssemblyPath);
+			filename = new string(pAssemblyInfo->pszAssemblyFileName);
 		}
 		string xmlDocFilename = Path.ChangeExtension(filename, ".xml");
 		if (File.Exists(xmlDocFilename) == false)
@@ -505,9 +505,9 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe static internal bool IsAssemblyNamePresent(tagASSEMBLYINFO *pFirst, string toFind)
 	{
-		for (tagASSEMBLYINFO *ptr = pFirst; ptr != null; ptr = (tagASSEMBLYINFO *)ptr->pvNext)
+		for (tagASSEMBLYINFO *ptr = pFirst; ptr != null; ptr = ptr->pNext)
 		{
-			if (String.Compare(toFind, new string(ptr->pszAssemblyName)) == 0)
+			if (String.Compare(toFind, new string(ptr->pszName)) == 0)
 				return true;
 		}
 
@@ -611,9 +611,9 @@ internal partial class Module1
 		pAssemblyInfo = (tagASSEMBLYINFO *)calloc(1, (uint)sizeof(tagASSEMBLYINFO));
 		if (pAssemblyInfo == null)
 			throw new OutOfMemoryException();
-		pAssemblyInfo->pszAssemblyName = MarshalAndCopyStringToAnsi(anm.Name);
+		pAssemblyInfo->pszName = MarshalAndCopyStringToAnsi(anm.Name);
 		pAssemblyInfo->pszDisplayName = MarshalAndCopyStringToAnsi(anm.FullName);
-		pAssemblyInfo->pszAssemblyPath = MarshalAndCopyStringToAnsi(fileName);
+		pAssemblyInfo->pszAssemblyFileName = MarshalAndCopyStringToAnsi(fileName);
 		return pAssemblyInfo;
 	}
 
@@ -675,16 +675,16 @@ internal partial class Module1
 	    pAssemblyInfo = (tagASSEMBLYINFO *)calloc(1, (uint)sizeof(tagASSEMBLYINFO));
 		if (pAssemblyInfo == null)
 			throw new OutOfMemoryException();
-		pAssemblyInfo->pszAssemblyName = MarshalAndCopyStringToAnsi(mai.Name);
+		pAssemblyInfo->pszName = MarshalAndCopyStringToAnsi(mai.Name);
 		pAssemblyInfo->pszDisplayName = MarshalAndCopyStringToAnsi(mai.DisplayName);
 		pAssemblyInfo->pszGuid = MarshalAndCopyStringToAnsi(mai.Guid);
 		if (pAssemblyInfo->pszGuid != null)
 		{
-			pAssemblyInfo->pszShortAssemblyFile = strcopy(pszFilename);
+			pAssemblyInfo->pszInteropAssemblyFileName = strcopy(pszFilename);
 		}
 		else
 		{
-			pAssemblyInfo->pszAssemblyPath = MarshalAndCopyStringToAnsi(mai.FileName);
+			pAssemblyInfo->pszAssemblyFileName = MarshalAndCopyStringToAnsi(mai.FileName);
 
 		}
 		mai = null;
@@ -726,13 +726,13 @@ internal partial class Module1
                 if (pAssemblyInfo->pszGuid != null)
 				{
 					mai = assemblyReflector.QueryAdvancedAssemblyInfo(
-						new string(pAssemblyInfo->pszDisplayName), new string(pAssemblyInfo->pszShortAssemblyFile));
+						new string(pAssemblyInfo->pszDisplayName), new string(pAssemblyInfo->pszInteropAssemblyFileName));
 
 				}
 				else
 				{
 					mai = assemblyReflector.QueryAdvancedAssemblyInfo(
-						new string(pAssemblyInfo->pszDisplayName), new string(pAssemblyInfo->pszAssemblyPath));
+						new string(pAssemblyInfo->pszDisplayName), new string(pAssemblyInfo->pszAssemblyFileName));
 				}
 
 			}
@@ -775,7 +775,7 @@ internal partial class Module1
 			// build the tree of namespaces.
 			if (pAssemblyInfo->pvTree == null)
 				updateNamespaceTree(pAssemblyInfo);
-			pAssemblyInfo = (tagASSEMBLYINFO *)pAssemblyInfo->pvNext;
+			pAssemblyInfo = pAssemblyInfo->pNext;
 
             assemblyReflector.UninstallResolveEventHandler();
 		}
@@ -808,13 +808,13 @@ internal partial class Module1
                 if (pAssemblyInfo->pszGuid != null)
 				{
 					assemblyReflector.LoadAssembly(new string(pAssemblyInfo->pszDisplayName),
-						new string(pAssemblyInfo->pszShortAssemblyFile));
+						new string(pAssemblyInfo->pszInteropAssemblyFileName));
 
 				}
 				else
 				{
 					assemblyReflector.LoadAssembly(new string(pAssemblyInfo->pszDisplayName),
-						new string(pAssemblyInfo->pszAssemblyPath));
+						new string(pAssemblyInfo->pszAssemblyFileName));
 				}
 
 			}
@@ -824,7 +824,7 @@ internal partial class Module1
                 
 			}
 
-			pAssemblyInfo = (tagASSEMBLYINFO *)pAssemblyInfo->pvNext;
+			pAssemblyInfo = pAssemblyInfo->pNext;
 		}
 	}
 

@@ -1,8 +1,6 @@
 using System;
 
 // The native structs and enums that VEE's engine and Veemix90 share, as the C++ headers declared them.
-// Older files read some of them under other names; those names are properties over the same storage,
-// so a list that one file builds is the list that the other reads.
 
 /// <summary>Kinds of a .NET member (flags); the values match vee2net's MemberKind.</summary>
 [Flags]
@@ -54,11 +52,6 @@ internal unsafe struct tagASSEMBLYINFO
 	public tagASSEMTYPEINFO* pStructTypeHead;
 	public void* pSymbolTable;
 	public void* pvTree;
-
-	public void* pvNext { get { return pNext; } set { pNext = (tagASSEMBLYINFO*)value; } }
-	public sbyte* pszAssemblyName { get { return pszName; } set { pszName = value; } }
-	public sbyte* pszAssemblyPath { get { return pszAssemblyFileName; } set { pszAssemblyFileName = value; } }
-	public sbyte* pszShortAssemblyFile { get { return pszInteropAssemblyFileName; } set { pszInteropAssemblyFileName = value; } }
 }
 
 internal unsafe struct tagASSEMTYPEINFO
@@ -67,9 +60,6 @@ internal unsafe struct tagASSEMTYPEINFO
 	public sbyte* pszTypeName;
 	public void* pGCHandle;
 	public tagASSEMBROWSEINFO* pAssemblyClassInfo;
-
-	public sbyte* pszDecoratedAssemblyName { get { return pszTypeName; } set { pszTypeName = value; } }
-	public void* pvGCHandleToType { get { return pGCHandle; } set { pGCHandle = value; } }
 }
 
 internal unsafe struct tagASSEMBROWSEINFO
