@@ -151,16 +151,16 @@ public unsafe class ControlTests
             Module1.SetupIntelliPromptMemberListPool(pool.Length);
             foreach (var (text, description, insert, image) in pool)
             {
-                *Module1.hm++ = new _IntelliPromptMemberListPoolItem
+                *Module1.memberListPoolNextItem++ = new _IntelliPromptMemberListPoolItem
                 {
                     pszText = n.Str(text), pszDescription = n.Str(description),
                     pszInsertText = insert == null ? null : n.Str(insert), imageIndex = image
                 };
             }
             Module1.AddIntelliPromptMemberList(null);
-            Assert.True(Module1.hn != null);
+            Assert.True(Module1.memberListPool != null);
             Module1.AddIntelliPromptMemberList(box);
-            Assert.True(Module1.hn == null);
+            Assert.True(Module1.memberListPool == null);
             Assert.Equal(new[] { ("alpha", "local", null, 21), ("beta", "B&lt;1&gt;", null, 4), ("Cos", "cosine", "cos(", 1) },
                 list.Select(i => (i.Text, i.Description, i.InsertText, i.ImageIndex)));
             Module1.AddIntelliPromptMemberList(box);

@@ -418,12 +418,12 @@ internal partial class Module1
 
 	unsafe static internal sbyte *strchr(sbyte *_Str, int _Ch)
 	{
-		return (sbyte *)lv(_Str, _Ch);
+		return crt_strchr(_Str, _Ch);
 	}
 
 	unsafe static internal sbyte *strrchr(sbyte *_Str, int _Ch)
 	{
-		return (sbyte *)lw(_Str, _Ch);
+		return crt_strrchr(_Str, _Ch);
     }
 
     unsafe static internal sbyte *strcopy(sbyte *aString)

@@ -5,13 +5,13 @@ using System.Runtime.InteropServices;
 // Marshal.AllocHGlobal / FreeHGlobal, so what Module1 hands out the caller frees with free() and the reverse.
 internal unsafe partial class Module1
 {
-	// IntelliPrompt member-list pool: where the engine writes its next item, the pool, its number of items.
-	internal static _IntelliPromptMemberListPoolItem* hm;
-	internal static _IntelliPromptMemberListPoolItem* hn;
-	internal static int ho;
+	// The IntelliPrompt member-list pool that the engine fills: where it writes its next item, the pool, its number of items.
+	internal static _IntelliPromptMemberListPoolItem* memberListPoolNextItem;
+	internal static _IntelliPromptMemberListPoolItem* memberListPool;
+	internal static int memberListPoolSize;
 
 	// The text last returned by GetDotNetScipText.
-	internal static sbyte* hr;
+	internal static sbyte* scpiEditBoxText;
 
 	internal static void* malloc(uint size)
 	{
@@ -88,8 +88,8 @@ internal unsafe partial class Module1
 		return _stricmp(a, b);
 	}
 
-	// strchr
-	internal static sbyte* lv(sbyte* s, int c)
+	// The C runtime's strchr, which the C++ overload strchr hands on to.
+	internal static sbyte* crt_strchr(sbyte* s, int c)
 	{
 		for (; ; s++)
 		{
@@ -100,8 +100,8 @@ internal unsafe partial class Module1
 		}
 	}
 
-	// strrchr
-	internal static sbyte* lw(sbyte* s, int c)
+	// The C runtime's strrchr, which the C++ overload strrchr hands on to.
+	internal static sbyte* crt_strrchr(sbyte* s, int c)
 	{
 		sbyte* last = null;
 		for (; ; s++)

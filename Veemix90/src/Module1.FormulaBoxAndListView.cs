@@ -150,9 +150,9 @@ internal unsafe partial class Module1
 
     internal static unsafe void SetupIntelliPromptMemberListPool(int size)
     {
-	    ho = size;
-	    hn = (_IntelliPromptMemberListPoolItem*) (malloc((uint)(ho * sizeof(_IntelliPromptMemberListPoolItem))));
-        hm = hn;
+	    memberListPoolSize = size;
+	    memberListPool = (_IntelliPromptMemberListPoolItem*) (malloc((uint)(memberListPoolSize * sizeof(_IntelliPromptMemberListPoolItem))));
+        memberListPoolNextItem = memberListPool;
     }
 
     internal static unsafe void AddIntelliPromptMemberList(void* aTextBox)
@@ -171,7 +171,7 @@ internal unsafe partial class Module1
         global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem = null;
         global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem[] lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray = null;
 
-        if (aTextBox == null || hn == null)
+        if (aTextBox == null || memberListPool == null)
         {
             return;
         }
@@ -183,15 +183,15 @@ internal unsafe partial class Module1
         {
             formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
             items = new global::System.Collections.Generic.SortedDictionary<String, ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem>(StringComparer.CurrentCultureIgnoreCase);
-            for (index = 0; index < ho; index++)
+            for (index = 0; index < memberListPoolSize; index++)
             {
                 _ = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
-                description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(hn[index].pszDescription));
+                description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(memberListPool[index].pszDescription));
 
-                if (hn[index].pszInsertText != null)
-                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(hn[index].pszText), hn[index].imageIndex, description, new string(hn[index].pszInsertText), (string) null);
+                if (memberListPool[index].pszInsertText != null)
+                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description, new string(memberListPool[index].pszInsertText), (string) null);
                 else
-                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(hn[index].pszText), hn[index].imageIndex, description);
+                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description);
 
                 try
                 {
@@ -222,8 +222,8 @@ internal unsafe partial class Module1
         {
         }
 
-        free(hn);
-        hn = null;
+        free(memberListPool);
+        memberListPool = null;
         return;
     }
 
@@ -1031,22 +1031,22 @@ internal unsafe partial class Module1
             editBox = (global::Agilent.Vee.UIControls.DotNetScpiEditBox) lAgilentVeeUIControlsDotNetScpiEditBox;
             if (editBox != null)
             {
-                if (hr != null)
+                if (scpiEditBoxText != null)
                 {
-                    Marshal.FreeHGlobal((global::System.IntPtr)(void*) hr);
-                    hr = null;
+                    Marshal.FreeHGlobal((global::System.IntPtr)(void*) scpiEditBoxText);
+                    scpiEditBoxText = null;
                 }
 
                 global::System.IntPtr textPtr = global::System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(
                 ((ActiproSoftware.SyntaxEditor.SyntaxEditor)editBox).Text);
-                hr = (sbyte*) textPtr.ToPointer();
+                scpiEditBoxText = (sbyte*) textPtr.ToPointer();
             }
         }
         catch (Exception lSystemException)
         {
         }
 
-        return hr;
+        return scpiEditBoxText;
     }
 
     internal static unsafe void* GetDotNetTextBox(void** pHandle, void* parentHandle, void* viewId, int a, int b, int c, int d, bool showHScrollBar, bool textOnly, bool isModal, bool ignoreInput)
