@@ -14,9 +14,9 @@ internal partial class Module1
 {
 	unsafe static internal void ActiveXControlView_MoveToSelectedItemsList(sbyte *clsid)
 	{
-		IActiveXControlView	activeXControlView = (IActiveXControlView)null;
+		IActiveXControlView	activeXControlView = null;
 
-		activeXControlView = (IActiveXControlView)(ActiveXControlDialog.Instance);
+		activeXControlView = ActiveXControlDialog.Instance;
 		if (activeXControlView != null)
 				activeXControlView.MoveToSelectedItemsList(new String(clsid));
 	}
@@ -81,7 +81,7 @@ internal partial class Module1
 
 	static internal MemberKind MemberKindForASSEMBROWSEINFO_BROWSEKIND(tagBROWSEKIND browseKind)
 	{
-		MemberKind memberKind = (MemberKind) (int) browseKind;
+		MemberKind memberKind = (MemberKind) browseKind;
 		return memberKind;
 
 	}
@@ -243,7 +243,7 @@ internal partial class Module1
 		{
 			String concatenatedString;
 			concatenatedString = newName + new string(pszDecName); 
-			free((void *)pszDecName);
+			free(pszDecName);
 			pszDecName = null;
 			pszDecName = MarshalAndCopyStringToAnsi(concatenatedString);
 		}
@@ -311,7 +311,7 @@ internal partial class Module1
             pAssemBrowseInfo->pvMemberInfo = null;
         }
 
-		free((void *)pAssemBrowseInfo);
+		free(pAssemBrowseInfo);
 		pAssemBrowseInfo = null;
 	}
 
@@ -470,8 +470,8 @@ internal partial class Module1
         obj = null;
         try
         {
-            obj = appDomain.CreateInstanceAndUnwrap("vee2net", type, true, BindingFlags.Default, (Binder)null,
-                (object[])null, (CultureInfo)null, (object[])null, (System.Security.Policy.Evidence)null);
+            obj = appDomain.CreateInstanceAndUnwrap("vee2net", type, true, BindingFlags.Default, null,
+                null, null, null, null);
         }
         catch (Exception e)
         {

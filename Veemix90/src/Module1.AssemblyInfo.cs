@@ -151,18 +151,18 @@ internal partial class Module1
 			return;
 		}
 
-		pSymbolTable = (void*)(IntPtr)VeerunNativeMethods.createAssemblySymbolTable();
+		pSymbolTable = (void*)VeerunNativeMethods.createAssemblySymbolTable();
 
 		for (idx = 0; idx < namespaces.Count; idx++)
 		{
 			namespaceSymbol = (string)namespaces[idx];
 
-			IntPtr ptemp;
+			IntPtr symbolTable;
 
-			ptemp = (IntPtr)pSymbolTable;
+			symbolTable = (IntPtr)pSymbolTable;
 
 			VeerunNativeMethods.addNamespaceSymbolToAssemblySymbolTable(
-				ptemp,
+				symbolTable,
 				namespaceSymbol
 				);
 		}
@@ -217,26 +217,26 @@ internal partial class Module1
 						//	No, add it to or remove it from the assembly symbol table.
 						if (bSelect)
 						{
-							IntPtr t1;
-							IntPtr t2;
+							IntPtr symbolTable;
+							IntPtr typeHandle;
 
-							t1 = (IntPtr)phead->pSymbolTable;
-							t2 = (IntPtr)t->pGCHandle;
+							symbolTable = (IntPtr)phead->pSymbolTable;
+							typeHandle = (IntPtr)t->pGCHandle;
 
 							VeerunNativeMethods.addTypeSymbolToAssemblySymbolTable(
-								t1,
+								symbolTable,
 								new string(t->pszTypeName),
-								t2
+								typeHandle
 								);
 						}
 						else
 						{
-							IntPtr t1;
+							IntPtr symbolTable;
 
-							t1 = (IntPtr)phead->pSymbolTable;
+							symbolTable = (IntPtr)phead->pSymbolTable;
 
 							VeerunNativeMethods.removeTypeSymbolFromAssemblySymbolTable(
-								t1,
+								symbolTable,
 								new string(t->pszTypeName)
 								);
 						}
@@ -355,7 +355,7 @@ internal partial class Module1
 			return null;
 		}
 
-		pNewAssemblyInfo = (tagASSEMBLYINFO*)calloc((uint)1, (uint)sizeof(tagASSEMBLYINFO));
+		pNewAssemblyInfo = (tagASSEMBLYINFO*)calloc(1, (uint)sizeof(tagASSEMBLYINFO));
 
 		if (pNewAssemblyInfo == null)
 		{
@@ -386,7 +386,7 @@ internal partial class Module1
 			return null;
 		}
 
-		pAssemblyInfo = (tagASSEMBLYINFO*)calloc((uint)1, (uint)sizeof(tagASSEMBLYINFO));
+		pAssemblyInfo = (tagASSEMBLYINFO*)calloc(1, (uint)sizeof(tagASSEMBLYINFO));
 
 		if (pAssemblyInfo == null)
 		{
@@ -456,7 +456,7 @@ internal partial class Module1
 			for (idx = 0; idx < count; idx++)
 			{
 				newAssemblyInfo = (tagASSEMBLYINFO*)calloc(
-					(uint)1,
+					1,
 					(uint)sizeof(tagASSEMBLYINFO)
 					);
 
@@ -489,7 +489,7 @@ internal partial class Module1
 					tagASSEMBLYINFO*		pCopyAssemblyInfo;
 
 					pCopyAssemblyInfo = (tagASSEMBLYINFO*)calloc(
-						(uint)1,
+						1,
 						(uint)sizeof(tagASSEMBLYINFO)
 						);
 
@@ -618,7 +618,7 @@ internal partial class Module1
 			for (idx = 0; idx < count; idx++)
 			{
 				newAssemblyInfo = (tagASSEMBLYINFO*)calloc(
-					(uint)1,
+					1,
 					(uint)sizeof(tagASSEMBLYINFO)
 					);
 
@@ -707,7 +707,7 @@ internal partial class Module1
 
 						n = (int)(ptemp - p->pszDisplayName);
 
-						p->pszName = (sbyte*)calloc((uint)(n + 1), (uint)1);
+						p->pszName = (sbyte*)calloc((uint)(n + 1), 1);
 
 						if (p->pszName == null)
 						{
@@ -738,7 +738,7 @@ internal partial class Module1
 
 						n = (int)(ptemp - pSrce->pszDisplayName);
 
-						pSrce->pszName = (sbyte*)calloc((uint)(n + 1), (uint)1);
+						pSrce->pszName = (sbyte*)calloc((uint)(n + 1), 1);
 
 						if (pSrce->pszName == null)
 						{

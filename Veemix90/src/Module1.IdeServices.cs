@@ -351,7 +351,7 @@ partial class Module1
         }
         else
         {
-            return (sbyte*)0;
+            return null;
         }
     }
 
