@@ -48,7 +48,7 @@ internal unsafe partial class Module1
     static internal void SCodeModel_ContextVariableAdded(sbyte* variableName, void* parentContext, void* project)
     {
         IContext context = null;
-        IProject project2 = null;
+        IProject startupProject = null;
         ISolution solution = null;
         IApplication application = null;
         IContextInternal contextInternal = null;
@@ -66,10 +66,10 @@ internal unsafe partial class Module1
             return;
         if (project == null)
         {
-            project2 = solution.StartupProject;
-            if (project2 == null)
+            startupProject = solution.StartupProject;
+            if (startupProject == null)
                 return;
-            cm = project2.CodeModel;
+            cm = startupProject.CodeModel;
             codeModelGetVeeObjectInternal = (ICodeModelGetVeeObjectInternal)cm;
             IntPtr pContext = new IntPtr(parentContext);
             Object obj = codeModelGetVeeObjectInternal.GetVeeObjectFromPointer(pContext);
@@ -84,7 +84,7 @@ internal unsafe partial class Module1
     static internal void SCodeModel_ContextVariableDeleted(sbyte* variableName, void* parentContext, void* project)
     {
         IContext context = null;
-        IProject project2 = null;
+        IProject startupProject = null;
         ISolution solution = null;
         IApplication application = null;
         IContextInternal contextInternal = null;
@@ -104,10 +104,10 @@ internal unsafe partial class Module1
             return;
         if (project == null)
         {
-            project2 = solution.StartupProject;
-            if (project2 == null)
+            startupProject = solution.StartupProject;
+            if (startupProject == null)
                 return;
-            cm = project2.CodeModel;
+            cm = startupProject.CodeModel;
             codeModelGetVeeObjectInternal = (ICodeModelGetVeeObjectInternal)cm;
             IntPtr pContext = new IntPtr(parentContext);
             Object obj = codeModelGetVeeObjectInternal.GetVeeObjectFromPointer(pContext);
@@ -122,7 +122,7 @@ internal unsafe partial class Module1
     static internal void SCodeModel_ContextVariableCleared(void* parentContext, void* project)
     {
         IContext context = null;
-        IProject project2 = null;
+        IProject startupProject = null;
         ISolution solution = null;
         IApplication application = null;
         IContextInternal contextInternal = null;
@@ -138,10 +138,10 @@ internal unsafe partial class Module1
             return;
         if (project == null)
         {
-            project2 = solution.StartupProject;
-            if (project2 == null)
+            startupProject = solution.StartupProject;
+            if (startupProject == null)
                 return;
-            cm = project2.CodeModel;
+            cm = startupProject.CodeModel;
             codeModelGetVeeObjectInternal = (ICodeModelGetVeeObjectInternal)cm;
             IntPtr pContext = new IntPtr(parentContext);
             Object obj = codeModelGetVeeObjectInternal.GetVeeObjectFromPointer(pContext);

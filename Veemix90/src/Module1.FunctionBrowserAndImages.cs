@@ -497,7 +497,7 @@ unsafe static partial class Module1
             returnValue->biSizeImage = (uint)((((bitmap.Width * (int)returnValue->biBitCount + 31) & ~31) >> 3) * bitmap.Height);
             returnValue->biWidth = bitmap.Width;
             returnValue->biClrUsed = 0;//unused for DIBs, used for DDBs (both 0 cases recompute from Palette.Entries.Length)
-            returnValue->biCompression = 0;//recognized by HANTLER as RGB
+            returnValue->biCompression = 0;//BI_RGB
 
             data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, bitmap.PixelFormat);
             *pData = (byte*)malloc((uint)(data.Stride * data.Height));
@@ -592,7 +592,7 @@ unsafe static partial class Module1
             returnValue->biSizeImage = (uint)((((bitmap.Width * (int)returnValue->biBitCount + 31) & ~31) >> 3) * bitmap.Height);
             returnValue->biWidth = bitmap.Width;
             returnValue->biClrUsed = 0;//unused for DIBs, used for DDBs (both 0 cases recompute from Palette.Entries.Length)
-            returnValue->biCompression = 0;//recognized by HANTLER as RGB
+            returnValue->biCompression = 0;//BI_RGB
 
             data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, bitmap.PixelFormat);
             *pData = (byte*)malloc((uint)(data.Stride * data.Height));
@@ -682,9 +682,9 @@ unsafe static partial class Module1
                     instrSampleXmlInfo = instrSampleFinderManaged.InstrSampleFinderXmlFileInfoForIdn(idn);
                 }
             }
-            catch (Exception exSFXFIIdn)
+            catch (Exception e)
             {
-                exceptionObj = exSFXFIIdn;
+                exceptionObj = e;
                 exceptionMessage = exceptionObj.Message;
             }
         }
@@ -727,9 +727,9 @@ unsafe static partial class Module1
                 {
                     Agilent.Vee.InstrumentSampleFinder.InstrSampleFinder.LoadInstrumentSample(instrSampleFinderManaged, singleVeeioFullFileName, examplesInstallDir, veeProgramsDir);
                 }
-                catch (Exception exISLdInSm)
+                catch (Exception e)
                 {
-                    exceptionObj = exISLdInSm;
+                    exceptionObj = e;
                     exceptionMessage = exceptionObj.Message;
                 }
             }

@@ -195,10 +195,10 @@ partial class Module1
 
     internal unsafe static void InsertDotNetTextBox(void *aTextBox, sbyte* pszText)
     {
-        string m_name = null;
+        string text = null;
 
-        m_name = new string(pszText);
-        InsertDotNetTextBoxWithString(aTextBox, m_name);
+        text = new string(pszText);
+        InsertDotNetTextBoxWithString(aTextBox, text);
     }
 
     internal unsafe static void SetDotNetTextBoxReadonly(void *aTextBox, [MarshalAs(UnmanagedType.U1)] bool readOnly, int r, int g, int b, 
@@ -350,14 +350,12 @@ partial class Module1
         IntPtr hdc;
         int startPos;
         int endPos;
-        string emc_err_string = null;
         if (aTextBox != null)
         {
             GCHandle baseHandle = (GCHandle)(IntPtr)aTextBox;
             temp = baseHandle.Target;
             try
             {
-                emc_err_string = null;
                 veeDNTextBox = (DotNetTextBox)temp;
                 veeDNTextBox.FormatRangeDone();
 
@@ -378,7 +376,6 @@ partial class Module1
         RichTextBox textBox = null;
         Font font = null;
         string txt = null;
-        string txt2 = null;
         string RTF = null;
 
         if ((text == null) || (pRTF == null))
@@ -400,8 +397,8 @@ partial class Module1
         }
         catch (ArgumentException)
         {
-            txt2 = new string(text);
-            textBox.Text = txt2;
+            txt = new string(text);
+            textBox.Text = txt;
         }
         
 
@@ -552,7 +549,7 @@ partial class Module1
         evoHost = (ExVeeObjectHost)temp;
         if (evoHost != null)
         {
-            return (sbyte *)MarshalAndCopyStringToAnsi(evoHost.DefaultTitle);
+            return MarshalAndCopyStringToAnsi(evoHost.DefaultTitle);
         }
         else
         {
@@ -643,7 +640,7 @@ partial class Module1
         evoHost = (ExVeeObjectHost)temp;
         if (evoHost != null)
         {
-            return (sbyte *)MarshalAndCopyStringToAnsi(evoHost.ObjectData);
+            return MarshalAndCopyStringToAnsi(evoHost.ObjectData);
         }
         else
         {

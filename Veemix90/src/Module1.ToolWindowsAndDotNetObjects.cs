@@ -330,10 +330,10 @@ partial class Module1
 	/// </summary>
 	internal static void SMruWindowsInternal_RemoveAll()
 	{
-		IMruWindowsInternal bdsmwi = null;
-		bdsmwi = (IMruWindowsInternal)ServiceManager.Instance.GetService(typeof(SMruWindowsInternal));
-		if (bdsmwi != null)
-			bdsmwi.RemoveAll();
+		IMruWindowsInternal mruWindows = null;
+		mruWindows = (IMruWindowsInternal)ServiceManager.Instance.GetService(typeof(SMruWindowsInternal));
+		if (mruWindows != null)
+			mruWindows.RemoveAll();
 	}
 
 	/// <summary>
@@ -341,12 +341,12 @@ partial class Module1
 	/// </summary>
 	internal static unsafe void SMruWindowsInternal_Add(int index, void* aVeeWindowPtr)
 	{
-		IMruWindowsInternal bdsmwi = null;
-		bdsmwi = (IMruWindowsInternal)ServiceManager.Instance.GetService(typeof(SMruWindowsInternal));
-		if (bdsmwi != null)
+		IMruWindowsInternal mruWindows = null;
+		mruWindows = (IMruWindowsInternal)ServiceManager.Instance.GetService(typeof(SMruWindowsInternal));
+		if (mruWindows != null)
 		{
 			IntPtr aVeeWindow = (IntPtr)aVeeWindowPtr;
-			bdsmwi.Add(index, aVeeWindow);
+			mruWindows.Add(index, aVeeWindow);
 		}
 	}
 	#endregion
@@ -386,12 +386,12 @@ partial class Module1
 	internal static unsafe void SProfilerInternal_SetProfilerData(SByte* data, int row, int column,
 					int image, void* tagUF)
 	{
-		IProfilerInternal iphip = null;
-		iphip = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
-		if (iphip != null)
+		IProfilerInternal profiler = null;
+		profiler = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
+		if (profiler != null)
 		{
 			IntPtr ptrTagUF = (IntPtr)tagUF;
-			iphip.SetProfilerData(new string(data), row, column, image, ptrTagUF);
+			profiler.SetProfilerData(new string(data), row, column, image, ptrTagUF);
 		}
 	}
 
@@ -400,10 +400,10 @@ partial class Module1
 	/// </summary>
 	internal static void SProfilerInternal_RemoveProfilerData(int tagDel)
 	{
-		IProfilerInternal iphip = null;
-		iphip = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
-		if (iphip != null)
-			iphip.RemoveProfilerData(tagDel);
+		IProfilerInternal profiler = null;
+		profiler = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
+		if (profiler != null)
+			profiler.RemoveProfilerData(tagDel);
 	}
 
 	/// <summary>
@@ -411,10 +411,10 @@ partial class Module1
 	/// </summary>
 	internal static void SProfilerInternal_UpdateProfilerState()
 	{
-		IProfilerInternal iphip = null;
-		iphip = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
-		if (iphip != null)
-			iphip.UpdateProfilerState();
+		IProfilerInternal profiler = null;
+		profiler = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
+		if (profiler != null)
+			profiler.UpdateProfilerState();
 	}
 
 	/// <summary>
@@ -422,10 +422,10 @@ partial class Module1
 	/// </summary>
 	internal static void SProfilerInternal_ProfilerClosed()
 	{
-		IProfilerInternal iphip = null;
-		iphip = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
-		if (iphip != null)
-			iphip.ProfilerClosed();
+		IProfilerInternal profiler = null;
+		profiler = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
+		if (profiler != null)
+			profiler.ProfilerClosed();
 	}
 
 	/// <summary>
@@ -433,10 +433,10 @@ partial class Module1
 	/// </summary>
 	internal static void SProfilerInternal_HighlightLastSelectedItem()
 	{
-		IProfilerInternal iphip = null;
-		iphip = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
-		if (iphip != null)
-			iphip.HighlightProfilerLastSelectedItem();
+		IProfilerInternal profiler = null;
+		profiler = (IProfilerInternal)ServiceManager.Instance.GetService(typeof(SProfilerInternal));
+		if (profiler != null)
+			profiler.HighlightProfilerLastSelectedItem();
 	}
 	#endregion
 
@@ -929,10 +929,10 @@ partial class Module1
 	/// </summary>
 	unsafe internal static void WatchWindowTreeGridViewDeleteRootNodeNamed(int aTreeGridView, sbyte* nodeName)
 	{
-		IWatchWindowInternal ispi = null;
-        ispi = (IWatchWindowInternal)ServiceManager.Instance.GetService(typeof(SWatchWindowInternal));
-        if (ispi != null)
-            ispi.DeleteRootNodeNamed(aTreeGridView, new string(nodeName));
+		IWatchWindowInternal iwwi = null;
+        iwwi = (IWatchWindowInternal)ServiceManager.Instance.GetService(typeof(SWatchWindowInternal));
+        if (iwwi != null)
+            iwwi.DeleteRootNodeNamed(aTreeGridView, new string(nodeName));
 	}
 
     //***************************************//
