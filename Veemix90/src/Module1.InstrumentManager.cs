@@ -43,7 +43,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (sbyte*) 0;
+            return null;
         string str = service.IOPrintTreeView();
         return Module1.MarshalAndCopyStringToAnsi(str);
     }
@@ -52,7 +52,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (void*) 0;
+            return null;
         IntPtr param1 = new IntPtr((void*) param);
         IntPtr parent = new IntPtr(hParent);
         int imageIndex = iImageIndex;
@@ -72,7 +72,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (void*) 0;
+            return null;
         IntPtr parent = new IntPtr(hParent);
         IntPtr childItem = service.IOGetChildItem(parent);
         return childItem.ToPointer();
@@ -82,7 +82,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (void*) 0;
+            return null;
         IntPtr item = new IntPtr(hItem);
         IntPtr siblingItem = service.IOGetNextSiblingItem(item);
         return siblingItem.ToPointer();
@@ -92,7 +92,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (void*) 0;
+            return null;
         IntPtr item = new IntPtr(hItem);
         IntPtr prevSiblingItem = service.IOGetPrevSiblingItem(item);
         return prevSiblingItem.ToPointer();
@@ -102,7 +102,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (void*) 0;
+            return null;
         IntPtr item = new IntPtr(hItem);
         IntPtr parentItem = service.IOGetParentItem(item);
         return parentItem.ToPointer();
@@ -149,10 +149,10 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (void*) 0;
+            return null;
         InstrumentManagerDataInfo instrumentManagerDataInfo = service.IOGetSelectedItem();
         if (instrumentManagerDataInfo == null)
-            return (void*) 0;
+            return null;
         void* p = (void*) Module1.malloc((uint) sizeof(VTV_ITEM));
         VTV_ITEM* vtvItemPtr1 = (VTV_ITEM*) p;
         vtvItemPtr1 -> pszText = (void*) Module1.MarshalAndCopyStringToAnsi(instrumentManagerDataInfo.Name);
@@ -323,7 +323,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (sbyte*) 0;
+            return null;
         string str = service.IOInstrGetGateway();
         return Module1.MarshalAndCopyStringToAnsi(str);
     }
@@ -332,7 +332,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (sbyte*) 0;
+            return null;
         string selection = service.IOInstrGetGatewaySelection();
         return Module1.MarshalAndCopyStringToAnsi(selection);
     }
@@ -349,7 +349,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (sbyte*) 0;
+            return null;
         string visaAddress = service.IOInstrGetVisaAddress();
         return Module1.MarshalAndCopyStringToAnsi(visaAddress);
     }
@@ -388,7 +388,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (sbyte*) 0;
+            return null;
         string driverTypeString = service.IOInstrGetNidaqDriverTypeString();
         return Module1.MarshalAndCopyStringToAnsi(driverTypeString);
     }
@@ -431,7 +431,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (sbyte*) 0;
+            return null;
         string instrName = service.IOInstrGetInstrName();
         return Module1.MarshalAndCopyStringToAnsi(instrName);
     }
@@ -448,7 +448,7 @@ internal partial class Module1
     {
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
-            return (sbyte*) 0;
+            return null;
         string visaAlias = service.IOInstrGetVisaAlias();
         return Module1.MarshalAndCopyStringToAnsi(visaAlias);
     }
