@@ -53,11 +53,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        IntPtr param1 = new IntPtr((void*) param);
-        IntPtr parent = new IntPtr(hParent);
-        int imageIndex = iImageIndex;
-        IntPtr num = service.IOInsertItem(new string(name), param1, parent, imageIndex);
-        return num.ToPointer();
+        return service.IOInsertItem(new string(name), new IntPtr(param), new IntPtr(hParent), iImageIndex).ToPointer();
     }
 
     internal static void SInstrumentManagerInternal_IOClearTreeView()
@@ -73,9 +69,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        IntPtr parent = new IntPtr(hParent);
-        IntPtr childItem = service.IOGetChildItem(parent);
-        return childItem.ToPointer();
+        return service.IOGetChildItem(new IntPtr(hParent)).ToPointer();
     }
 
     internal static unsafe void* SInstrumentManagerInternal_IOGetNextSiblingItem(void* hItem)
@@ -83,9 +77,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        IntPtr item = new IntPtr(hItem);
-        IntPtr siblingItem = service.IOGetNextSiblingItem(item);
-        return siblingItem.ToPointer();
+        return service.IOGetNextSiblingItem(new IntPtr(hItem)).ToPointer();
     }
 
     internal static unsafe void* SInstrumentManagerInternal_IOGetPrevSiblingItem(void* hItem)
@@ -93,9 +85,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        IntPtr item = new IntPtr(hItem);
-        IntPtr prevSiblingItem = service.IOGetPrevSiblingItem(item);
-        return prevSiblingItem.ToPointer();
+        return service.IOGetPrevSiblingItem(new IntPtr(hItem)).ToPointer();
     }
 
     internal static unsafe void* SInstrumentManagerInternal_IOGetParentItem(void* hItem)
@@ -103,9 +93,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        IntPtr item = new IntPtr(hItem);
-        IntPtr parentItem = service.IOGetParentItem(item);
-        return parentItem.ToPointer();
+        return service.IOGetParentItem(new IntPtr(hItem)).ToPointer();
     }
 
     internal static unsafe void SInstrumentManagerInternal_IODeleteItem(void* hItem)
@@ -113,8 +101,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return;
-        IntPtr item = new IntPtr(hItem);
-        service.IODeleteItem(item);
+        service.IODeleteItem(new IntPtr(hItem));
     }
 
     internal static unsafe void SInstrumentManagerInternal_IOSelectItem(void* hItem)
@@ -122,8 +109,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return;
-        IntPtr item = new IntPtr(hItem);
-        service.IOSelectItem(item);
+        service.IOSelectItem(new IntPtr(hItem));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -169,10 +155,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return;
-        IntPtr param1 = new IntPtr((void*) param);
-        IntPtr hItem1 = new IntPtr(hItem);
-        int imageIndex = iImageIndex;
-        service.IOSetItem(new string(name), param1, hItem1, imageIndex);
+        service.IOSetItem(new string(name), new IntPtr(param), new IntPtr(hItem), iImageIndex);
     }
 
     internal static void SInstrumentManagerInternal_IOEnableButton(int btnEnum, [MarshalAs(UnmanagedType.U1)] bool enable)
