@@ -115,19 +115,18 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool SInstrumentManagerInternal_IOGetItem(void* hItem, void* tvi)
     {
-        VTV_ITEM* vtvItemPtr = (VTV_ITEM*) tvi;
+        VTV_ITEM* item = (VTV_ITEM*) tvi;
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service != null)
         {
             InstrumentManagerDataInfo dataInfo = new InstrumentManagerDataInfo();
-            IntPtr item = new IntPtr(hItem);
-            service.IOGetItem(item, dataInfo);
-            vtvItemPtr -> pszText = (void*) Module1.MarshalAndCopyStringToAnsi(dataInfo.Name);
-            vtvItemPtr -> iImage = unchecked ((short) dataInfo.ImageIndex);
-            vtvItemPtr -> pParam = dataInfo.Parameter.ToPointer();
+            service.IOGetItem(new IntPtr(hItem), dataInfo);
+            item->pszText = MarshalAndCopyStringToAnsi(dataInfo.Name);
+            item->iImage = (short) dataInfo.ImageIndex;
+            item->pParam = dataInfo.Parameter.ToPointer();
             return true;
         }
-        vtvItemPtr -> pszText = (void*) 0;
+        item->pszText = null;
         return false;
     }
 
@@ -136,18 +135,15 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        InstrumentManagerDataInfo instrumentManagerDataInfo = service.IOGetSelectedItem();
-        if (instrumentManagerDataInfo == null)
+        InstrumentManagerDataInfo selected = service.IOGetSelectedItem();
+        if (selected == null)
             return null;
-        void* p = (void*) Module1.malloc((uint) sizeof(VTV_ITEM));
-        VTV_ITEM* vtvItemPtr1 = (VTV_ITEM*) p;
-        vtvItemPtr1 -> pszText = (void*) Module1.MarshalAndCopyStringToAnsi(instrumentManagerDataInfo.Name);
-        vtvItemPtr1 -> iImage = unchecked ((short) instrumentManagerDataInfo.ImageIndex);
-        void* pParam = instrumentManagerDataInfo.Parameter.ToPointer();
-        vtvItemPtr1 -> pParam = pParam;
-        void* voidPtr = instrumentManagerDataInfo.Handle.ToPointer();
-        vtvItemPtr1 -> hItem = voidPtr;
-        return (void*) vtvItemPtr1;
+        VTV_ITEM* item = (VTV_ITEM*) malloc((uint) sizeof(VTV_ITEM));
+        item->pszText = MarshalAndCopyStringToAnsi(selected.Name);
+        item->iImage = (short) selected.ImageIndex;
+        item->pParam = selected.Parameter.ToPointer();
+        item->hItem = selected.Handle.ToPointer();
+        return item;
     }
 
     internal static unsafe void SInstrumentManagerInternal_IOSetItem(sbyte* name, void* param, void* hItem, int iImageIndex)
