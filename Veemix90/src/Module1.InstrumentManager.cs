@@ -44,8 +44,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        string str = service.IOPrintTreeView();
-        return Module1.MarshalAndCopyStringToAnsi(str);
+        return MarshalAndCopyStringToAnsi(service.IOPrintTreeView());
     }
 
     internal static unsafe void* SInstrumentManagerInternal_IOInsertItem(sbyte* name, void* param, void* hParent, int iImageIndex)
@@ -303,8 +302,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        string str = service.IOInstrGetGateway();
-        return Module1.MarshalAndCopyStringToAnsi(str);
+        return MarshalAndCopyStringToAnsi(service.IOInstrGetGateway());
     }
 
     internal static unsafe sbyte* SInstrumentManagerInternal_IOInstrGetGatewaySelection()
@@ -312,8 +310,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        string selection = service.IOInstrGetGatewaySelection();
-        return Module1.MarshalAndCopyStringToAnsi(selection);
+        return MarshalAndCopyStringToAnsi(service.IOInstrGetGatewaySelection());
     }
 
     internal static unsafe void SInstrumentManagerInternal_IOInstrSetVisaAddress(sbyte* value)
@@ -329,8 +326,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        string visaAddress = service.IOInstrGetVisaAddress();
-        return Module1.MarshalAndCopyStringToAnsi(visaAddress);
+        return MarshalAndCopyStringToAnsi(service.IOInstrGetVisaAddress());
     }
 
     internal static unsafe void SInstrumentManagerInternal_IOInstrSetVisaAddrSample(sbyte* value)
@@ -368,8 +364,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        string driverTypeString = service.IOInstrGetNidaqDriverTypeString();
-        return Module1.MarshalAndCopyStringToAnsi(driverTypeString);
+        return MarshalAndCopyStringToAnsi(service.IOInstrGetNidaqDriverTypeString());
     }
 
     internal static unsafe void SInstrumentManagerInternal_IOInstrSetInstrName(sbyte* value)
@@ -411,8 +406,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        string instrName = service.IOInstrGetInstrName();
-        return Module1.MarshalAndCopyStringToAnsi(instrName);
+        return MarshalAndCopyStringToAnsi(service.IOInstrGetInstrName());
     }
 
     internal static unsafe void SInstrumentManagerInternal_IOInstrSetVisaAlias(sbyte* value)
@@ -428,8 +422,7 @@ internal partial class Module1
         IInstrumentManagerInternal service = (IInstrumentManagerInternal) ServiceManager.Instance.GetService(typeof (SInstrumentManagerInternal));
         if (service == null)
             return null;
-        string visaAlias = service.IOInstrGetVisaAlias();
-        return Module1.MarshalAndCopyStringToAnsi(visaAlias);
+        return MarshalAndCopyStringToAnsi(service.IOInstrGetVisaAlias());
     }
 
     internal static void SInstrumentManagerInternal_IOInstrSetBoardNumber(int value)
