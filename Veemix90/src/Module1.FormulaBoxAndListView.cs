@@ -1,12 +1,13 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using ActiproSoftware.SyntaxEditor;
+using Agilent.Vee.UIControls;
 
 internal unsafe partial class Module1 
 {
     internal static  bool GetDotNetFormulaCanRedo(void* aTextBox)
     {
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-
         if (aTextBox == null)
         {
             return false;
@@ -14,10 +15,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            return ((global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox).CanRedo;
+            return ((DotNetFormulaBox) gch.Target).CanRedo;
         }
         catch (Exception lSystemException)
         {
@@ -27,8 +27,6 @@ internal unsafe partial class Module1
 
     internal static  void DotNetFormulaUndo(void* aTextBox)
     {
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-
         if (aTextBox == null)
         {
             return;
@@ -36,10 +34,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            ((global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox).Undo();
+            ((DotNetFormulaBox) gch.Target).Undo();
         }
         catch (Exception lSystemException)
         {
@@ -47,8 +44,6 @@ internal unsafe partial class Module1
     }
     internal static  void DotNetFormulaRedo(void* aTextBox)
     {
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-
         if (aTextBox == null)
         {
             return;
@@ -56,10 +51,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            ((global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox).Redo();
+            ((DotNetFormulaBox) gch.Target).Redo();
         }
         catch (Exception lSystemException)
         {
@@ -69,8 +63,6 @@ internal unsafe partial class Module1
     internal static unsafe void SetDotNetFormulaReadonly(void* aTextBox, bool readOnly, int r, int g, int b, int rText, int gText, int bText)
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -79,16 +71,12 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
-        formulaBox = null;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            formulaBox = (DotNetFormulaBox) gch.Target;
             formulaBox.ReadOnly = readOnly;
-            var colorBk = System.Drawing.Color.FromArgb(r, g, b);
-            formulaBox.BackColor = colorBk;
-            var colorFk = System.Drawing.Color.FromArgb(rText, gText, bText);
-            formulaBox.ForeColor = colorFk;
+            formulaBox.BackColor = System.Drawing.Color.FromArgb(r, g, b);
+            formulaBox.ForeColor = System.Drawing.Color.FromArgb(rText, gText, bText);
         }
         catch (Exception lSystemException)
         {
@@ -97,8 +85,6 @@ internal unsafe partial class Module1
 
     internal static unsafe void ShowDotNetFormulaHScrollBar(void* aTextBox, bool bShowHScrollBar)
     {
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-
         if (aTextBox == null)
         {
             return;
@@ -106,18 +92,12 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
             if (bShowHScrollBar)
-                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)(global::Agilent.Vee.UIControls.DotNetFormulaBox)
-                                                    lAgilentVeeUIControlsDotNetFormulaBox).ScrollBarType = 
-                                                    ActiproSoftware.SyntaxEditor.ScrollBarType.Both;
-            
+                ((DotNetFormulaBox) gch.Target).ScrollBarType = ScrollBarType.Both;
             else
-                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)(global::Agilent.Vee.UIControls.DotNetFormulaBox) 
-                                                    lAgilentVeeUIControlsDotNetFormulaBox).ScrollBarType = 
-                                                    ActiproSoftware.SyntaxEditor.ScrollBarType.Vertical;                                               
+                ((DotNetFormulaBox) gch.Target).ScrollBarType = ScrollBarType.Vertical;
         }
         catch (Exception lSystemException)
         {
@@ -127,8 +107,6 @@ internal unsafe partial class Module1
     internal static unsafe void ShowDotNetFormulaMatchingBrackets(void* aTextBox, bool bMatchingBrackets)
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -137,10 +115,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            formulaBox = (DotNetFormulaBox) gch.Target;
             formulaBox.BracketHighlightingVisible = bMatchingBrackets;
         }
         catch (Exception lSystemException)
@@ -163,13 +140,8 @@ internal unsafe partial class Module1
         string description = null;
 
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
-        items = null;
-        description = null;
-        item = null;
-        global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem = null;
-        global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem[] lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray = null;
+        IntelliPromptMemberListItem existing = null;
+        IntelliPromptMemberListItem[] itemArray = null;
 
         if (aTextBox == null || memberListPool == null)
         {
@@ -178,18 +150,16 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            formulaBox = (DotNetFormulaBox) gch.Target;
             items = new global::System.Collections.Generic.SortedDictionary<String, ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem>(StringComparer.CurrentCultureIgnoreCase);
             for (index = 0; index < memberListPoolSize; index++)
             {
-                _ = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
                 description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(memberListPool[index].pszDescription));
 
                 if (memberListPool[index].pszInsertText != null)
-                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description, new string(memberListPool[index].pszInsertText), (string) null);
+                    item = new IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description, new string(memberListPool[index].pszInsertText), null);
                 else
                     item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description);
 
@@ -199,11 +169,10 @@ internal unsafe partial class Module1
                 }
                 catch (global::System.ArgumentException lSystemArgumentException)
                 {
-                    lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem = items[item.Text];
+                    existing = items[item.Text];
                     if (item.ImageIndex == 4 || item.ImageIndex == 5)
                     {
-                        if (item.ImageIndex == lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem.ImageIndex && item.
-                            Text.Length < lActiproSoftwareSyntaxEditorIntelliPromptMemberListItem.Text.Length)
+                        if (item.ImageIndex == existing.ImageIndex && item.Text.Length < existing.Text.Length)
                             items[item.Text] = item;
                     }
                     if (item.ImageIndex == 21)
@@ -211,12 +180,10 @@ internal unsafe partial class Module1
                 }
             }
 
-            lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray = new global::ActiproSoftware.SyntaxEditor.
-            IntelliPromptMemberListItem[items.Count];
-            items.Values.CopyTo(lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray, 0);
+            itemArray = new IntelliPromptMemberListItem[items.Count];
+            items.Values.CopyTo(itemArray, 0);
 
-            ((ActiproSoftware.SyntaxEditor.SyntaxEditor) formulaBox).IntelliPrompt.MemberList.AddRange(
-            lActiproSoftwareSyntaxEditorIntelliPromptMemberListItemArray);
+            formulaBox.IntelliPrompt.MemberList.AddRange(itemArray);
         }
         catch (Exception lSystemException)
         {
@@ -231,9 +198,6 @@ internal unsafe partial class Module1
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
         string description = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
-        description = null;
 
         if (aTextBox == null || itemDesc == null)
         {
@@ -242,13 +206,11 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object)gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
-            _ = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
+            formulaBox = (DotNetFormulaBox) gch.Target;
             description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(itemDesc));
-            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.ParameterInfo.Info.Add(description);
+            formulaBox.IntelliPrompt.ParameterInfo.Info.Add(description);
         }
         catch (Exception lSystemException)
         {
@@ -258,8 +220,6 @@ internal unsafe partial class Module1
     internal static  void HideDotNetFormulaErrorTips(void* aTextBox)
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -268,14 +228,13 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
+            formulaBox = (DotNetFormulaBox) gch.Target;
 
-            if ((object)((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).Document.LineIndicators != null)
+            if (formulaBox.Document.LineIndicators != null)
             {
-                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).Document.LineIndicators.Clear();
+                formulaBox.Document.LineIndicators.Clear();
             }
         }
         catch (Exception lSystemException)
@@ -286,8 +245,6 @@ internal unsafe partial class Module1
     internal static unsafe void HideDotNetFormulaIntelliWindows(void* aTextBox)
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -296,12 +253,11 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
-            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.ParameterInfo.Hide();
-            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.MemberList.Abort();
+            formulaBox = (DotNetFormulaBox) gch.Target;
+            formulaBox.IntelliPrompt.ParameterInfo.Hide();
+            formulaBox.IntelliPrompt.MemberList.Abort();
         }
         catch (Exception lSystemException)
         {
@@ -311,8 +267,6 @@ internal unsafe partial class Module1
     internal static unsafe void AddIntelliPromptEquationHead(void* aTextBox, sbyte* head)
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -321,11 +275,10 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
-            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).SelectedView.InsertSurroundingText(new string(head), string.Empty);
+            formulaBox = (DotNetFormulaBox) gch.Target;
+            formulaBox.SelectedView.InsertSurroundingText(new string(head), string.Empty);
         }
         catch (Exception lSystemException)
         {
@@ -335,8 +288,6 @@ internal unsafe partial class Module1
     internal static unsafe void AddIntelliPromptMemberItemDescription(void* aTextBox, sbyte* itemDesc)
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
 
         if (aTextBox == null || itemDesc == null)
         {
@@ -345,12 +296,10 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
-            var ActiproShow = ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt;
-            ((ActiproSoftware.SyntaxEditor.SyntaxEditor)formulaBox).IntelliPrompt.MemberList.SelectedItem.Description =
+            formulaBox = (DotNetFormulaBox) gch.Target;
+            formulaBox.IntelliPrompt.MemberList.SelectedItem.Description =
             global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(itemDesc));
         }
         catch (Exception lSystemException)
@@ -361,10 +310,6 @@ internal unsafe partial class Module1
     internal static  void ReleaseActiporResource(void* aTextBox)
     {
         global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
-        System.IDisposable disposable = null;
-        object lAgilentVeeUIControlsDotNetFormulaBox = null;
-        formulaBox = null;
-        disposable = null;
 
         if (aTextBox == null)
         {
@@ -373,15 +318,13 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-        lAgilentVeeUIControlsDotNetFormulaBox = (object) gch.Target;
         try
         {
-            formulaBox = (global::Agilent.Vee.UIControls.DotNetFormulaBox) lAgilentVeeUIControlsDotNetFormulaBox;
-            ((global::System.Windows.Forms.Control) formulaBox).SuspendLayout();
-            disposable = formulaBox;
-            if (disposable != null)
+            formulaBox = (DotNetFormulaBox) gch.Target;
+            formulaBox.SuspendLayout();
+            if (formulaBox != null)
             {
-                disposable.Dispose();
+                formulaBox.Dispose();
                 return;
             }
             return;
