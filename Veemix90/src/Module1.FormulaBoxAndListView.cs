@@ -338,21 +338,16 @@ internal unsafe partial class Module1
 
     internal static unsafe void* GetDotNetListView(void** pHandle, void* parentHandle, void* viewId, int a, int b, int c, int d, bool showHScrollBar)
     {
-        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
+        DotNetListView listView = new DotNetListView((IntPtr) viewId, (IntPtr) parentHandle, a, b, c, d, showHScrollBar);
 
-        lAgilentVeeUIControlsDotNetListView = new global::Agilent.Vee.UIControls.DotNetListView((IntPtr) viewId, (IntPtr) parentHandle, a, b, c, d, showHScrollBar);
+        *pHandle = listView.Handle.ToPointer();
 
-        *pHandle = ((IntPtr) lAgilentVeeUIControlsDotNetListView.Handle).ToPointer();
-
-        GCHandle gch = GCHandle.Alloc((object) lAgilentVeeUIControlsDotNetListView);
+        GCHandle gch = GCHandle.Alloc(listView);
         return ((IntPtr) gch).ToPointer();
     }
 
     internal static unsafe void* DotNetListViewPrintToBitmap(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
-
         if (aListView == null)
         {
             return null;
@@ -360,12 +355,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            return ((IntPtr) (
-                    (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).
-                    RenderToBitmap().GetHbitmap()).ToPointer();
+            return ((DotNetListView) gch.Target).RenderToBitmap().GetHbitmap().ToPointer();
         }
         catch (Exception lSystemException)
         {
@@ -375,8 +367,6 @@ internal unsafe partial class Module1
 
     internal static unsafe int GetFirstHighlightedLineIndex(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return -1;
@@ -384,15 +374,11 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            if (((global::System.Windows.Forms.ListBox) (
-                global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).SelectedIndices.
-                Count != 0)
+            if (((DotNetListView) gch.Target).SelectedIndices.Count != 0)
             {
-                return ((global::System.Windows.Forms.ListBox) (
-                global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).SelectedIndices[0];
+                return ((DotNetListView) gch.Target).SelectedIndices[0];
             }
             return -1;
         }
@@ -404,19 +390,15 @@ internal unsafe partial class Module1
 
     internal static unsafe int GetDotNetListViewSize(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return -1;
         }
-        GCHandle gch = ((GCHandle) ((IntPtr) aListView));
+        GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            return ((global::System.Windows.Forms.ListBox) (
-                   (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView)).Items.Count;
+            return ((DotNetListView) gch.Target).Items.Count;
         }
         catch (Exception lSystemException)
         {
@@ -426,8 +408,6 @@ internal unsafe partial class Module1
 
     internal static unsafe int GetDotNetListViewSelectedSize(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return -1;
@@ -435,12 +415,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            return((global::System.Windows.Forms.ListBox) (
-                    (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView)).
-                    SelectedItems.Count;
+            return ((DotNetListView) gch.Target).SelectedItems.Count;
         }
         catch (Exception lSystemException)
         {
@@ -451,8 +428,6 @@ internal unsafe partial class Module1
     internal static  void HighlightItemAtLine(void* aListView, int index)
     {
         global::Agilent.Vee.UIControls.DotNetListView listView = null;
-        object lAgilentVeeUIControlsDotNetListView = null;
-        listView = null;
 
         if (aListView == null)
         {
@@ -461,11 +436,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            listView = (global::Agilent.Vee.UIControls.DotNetListView)
-                          lAgilentVeeUIControlsDotNetListView;
+            listView = (DotNetListView) gch.Target;
             listView.HighlightAtLine(index);
         }
         catch (Exception lSystemException)
@@ -475,8 +448,6 @@ internal unsafe partial class Module1
 
     internal static  void MoveToTopLine(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return;
@@ -484,10 +455,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).MoveToTopLine();
+            ((DotNetListView) gch.Target).MoveToTopLine();
         }
         catch (Exception lSystemException)
         {
@@ -496,8 +466,6 @@ internal unsafe partial class Module1
 
     internal static  void MoveToNextLine(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return;
@@ -505,10 +473,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).MoveToNextLine();
+            ((DotNetListView) gch.Target).MoveToNextLine();
         }
         catch (Exception lSystemException)
         {
@@ -517,8 +484,6 @@ internal unsafe partial class Module1
 
     internal static  void MoveToPreLine(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return;
@@ -526,10 +491,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).MoveToPreLine();
+            ((DotNetListView) gch.Target).MoveToPreLine();
         }
         catch (Exception lSystemException)
         {
@@ -538,7 +502,6 @@ internal unsafe partial class Module1
 
     internal static  void InsertItemAtIndex(void* aListView, int lineNum, sbyte* content)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
         string itemText = null;
 
         if (aListView == null)
@@ -549,10 +512,9 @@ internal unsafe partial class Module1
         itemText = new string(content);
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).InsertItemAtPos(lineNum, itemText);
+            ((DotNetListView) gch.Target).InsertItemAtPos(lineNum, itemText);
         }
         catch (Exception lSystemException)
         {
@@ -561,8 +523,6 @@ internal unsafe partial class Module1
 
     internal static  void DeleteItemAtIndex(void* aListView, int lineNum)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return;
@@ -570,10 +530,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).DeleteItemAtIndex(lineNum);
+            ((DotNetListView) gch.Target).DeleteItemAtIndex(lineNum);
         }
         catch (Exception lSystemException)
         {
@@ -583,8 +542,6 @@ internal unsafe partial class Module1
     internal static  void UpdateItemContent(void* aListView, int lineNum, sbyte* content)
     {
         string itemText;
-        object lAgilentVeeUIControlsDotNetListView = null;
-        itemText = null;
 
         if (aListView == null)
         {
@@ -593,11 +550,10 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
             itemText = new string(content);
-            ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).EditItemContent(lineNum, itemText);
+            ((DotNetListView) gch.Target).EditItemContent(lineNum, itemText);
         }
         catch (Exception lSystemException)
         {
@@ -606,8 +562,6 @@ internal unsafe partial class Module1
 
     internal static unsafe sbyte* GetItemTextAt(void* aListView, int aPos)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return null;
@@ -615,12 +569,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            return MarshalAndCopyStringToAnsi(
-                   ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).
-                   GetItemTextAt(aPos));
+            return MarshalAndCopyStringToAnsi(((DotNetListView) gch.Target).GetItemTextAt(aPos));
         }
         catch (Exception lSystemException)
         {
@@ -630,8 +581,6 @@ internal unsafe partial class Module1
 
     internal static unsafe int GetLastHighlightLine(void* aListView)
     {
-        object lAgilentVeeUIControlsDotNetListView = null;
-
         if (aListView == null)
         {
             return -1;
@@ -639,10 +588,9 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
         try
         {
-            return ((global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView).LastHighlightItem;
+            return ((DotNetListView) gch.Target).LastHighlightItem;
         }
         catch (Exception lSystemException)
         {
@@ -654,9 +602,7 @@ internal unsafe partial class Module1
     {
         int count;
         int index;
-        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
-        object target =  null;
-        lAgilentVeeUIControlsDotNetListView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -665,11 +611,10 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        target = (object) gch.Target;
-        lAgilentVeeUIControlsDotNetListView = (global::Agilent.Vee.UIControls.DotNetListView) target;
+        listView = (DotNetListView) gch.Target;
         try
         {
-            count = ((global::System.Windows.Forms.ListBox) lAgilentVeeUIControlsDotNetListView).SelectedIndices.Count;
+            count = listView.SelectedIndices.Count;
             if (count + 1 != size)
             {
                 return;
@@ -677,8 +622,7 @@ internal unsafe partial class Module1
 
             for (index = 0; index < count; index++)
             {
-                indexArray[index] = ((global::System.Windows.Forms.ListBox)
-                                                lAgilentVeeUIControlsDotNetListView).SelectedIndices[index];
+                indexArray[index] = listView.SelectedIndices[index];
             }
 
             indexArray[count] = -1;
@@ -694,8 +638,6 @@ internal unsafe partial class Module1
 
     {
         global::Agilent.Vee.UIControls.DotNetListView listView = null;
-        object lAgilentVeeUIControlsDotNetListView = null;
-        listView = null;
 
         if (aListView == null)
         {
@@ -704,15 +646,13 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
-        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        listView = (DotNetListView) gch.Target;
         try
         {
             listView.ReadOnly = readOnly;
             listView.BuildColors();
-            ((global::System.Windows.Forms.ListBox) listView).BorderStyle = global::System.Windows.Forms.BorderStyle.
-            Fixed3D;
-            ((global::System.Windows.Forms.Control) listView).Invalidate();
+            listView.BorderStyle = BorderStyle.Fixed3D;
+            listView.Invalidate();
             return;
         }
         catch (Exception lSystemException)
@@ -725,8 +665,6 @@ internal unsafe partial class Module1
     hlBackColorIdx, int hlForeColorIdx, int runBackColorIdx, int runForeColorIdx)
     {
         global::Agilent.Vee.UIControls.DotNetListView listView = null;
-        object lAgilentVeeUIControlsDotNetListView = null;
-        listView = null;
 
         if (aListView == null)
         {
@@ -735,8 +673,7 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
-        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        listView = (DotNetListView) gch.Target;
         try
         {
             listView.UpdateColors(backColorIdx, foreColorIdx, hlBackColorIdx, hlForeColorIdx, runBackColorIdx, 
@@ -752,8 +689,6 @@ internal unsafe partial class Module1
     internal static  void SetFocusToDotNetListView(void* aListView)
     {
         global::Agilent.Vee.UIControls.DotNetListView listView = null;
-        object lAgilentVeeUIControlsDotNetListView = null;
-        listView = null;
 
         if (aListView == null)
         {
@@ -762,8 +697,7 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
-        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        listView = (DotNetListView) gch.Target;
         try
         {
             listView.SetFocusToSelf();
@@ -777,9 +711,7 @@ internal unsafe partial class Module1
 
     internal static  bool IsMultiSelected(void* aListView)
     {
-        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
-        object target = null;
-        lAgilentVeeUIControlsDotNetListView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -788,11 +720,10 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        target = (object) gch.Target;
-        lAgilentVeeUIControlsDotNetListView = (global::Agilent.Vee.UIControls.DotNetListView) target;
+        listView = (DotNetListView) gch.Target;
         try
         {
-            return lAgilentVeeUIControlsDotNetListView.IsMultiSelected();
+            return listView.IsMultiSelected();
         }
         catch (Exception lSystemException)
         {
@@ -803,8 +734,6 @@ internal unsafe partial class Module1
     internal static  void RefreshDotNetListView(void* aListView)
     {
         global::Agilent.Vee.UIControls.DotNetListView listView = null;
-        object lAgilentVeeUIControlsDotNetListView = null;
-        listView = null;
 
         if (aListView == null)
         {
@@ -813,11 +742,10 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
-        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        listView = (DotNetListView) gch.Target;
         try
         {
-            ((global::System.Windows.Forms.ListBox) listView).Refresh();
+            listView.Refresh();
             return;
         }
         catch (Exception lSystemException)
@@ -829,9 +757,6 @@ internal unsafe partial class Module1
     internal static  void SetDotNetListViewDrawMode(void* aListView, int drawMode)
     {
         global::Agilent.Vee.UIControls.DotNetListView listView = null;
-        int mode;
-        object lAgilentVeeUIControlsDotNetListView = null;
-        listView = null;
 
         if (aListView == null)
         {
@@ -839,26 +764,22 @@ internal unsafe partial class Module1
         }
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
-        lAgilentVeeUIControlsDotNetListView = (object) gch.Target;
-        listView = (global::Agilent.Vee.UIControls.DotNetListView) lAgilentVeeUIControlsDotNetListView;
+        listView = (DotNetListView) gch.Target;
         try
         {
-            mode = drawMode;
-            switch (mode)
+            switch (drawMode)
             {
                 case 0:
-                    ((global::System.Windows.Forms.ListBox) listView).DrawMode = System.Windows.Forms.DrawMode.
-                    OwnerDrawFixed;
+                    listView.DrawMode = DrawMode.OwnerDrawFixed;
                     break;
                 case 1:
-                    ((global::System.Windows.Forms.ListBox) listView).DrawMode = System.Windows.Forms.DrawMode.
-                    OwnerDrawVariable;
+                    listView.DrawMode = DrawMode.OwnerDrawVariable;
                     break;
                 default:
-                    ((global::System.Windows.Forms.ListBox) listView).DrawMode = System.Windows.Forms.DrawMode.Normal;
+                    listView.DrawMode = DrawMode.Normal;
                     break;
             }
-            ((global::System.Windows.Forms.Control) listView).Invalidate();
+            listView.Invalidate();
             return;
         }
         catch (Exception lSystemException)
@@ -869,9 +790,7 @@ internal unsafe partial class Module1
 
     internal static  bool IsSingleTransSelected (void* aListView)
     {
-        global::Agilent.Vee.UIControls.DotNetListView lAgilentVeeUIControlsDotNetListView = null;
-        object target = null;
-        lAgilentVeeUIControlsDotNetListView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -880,15 +799,13 @@ internal unsafe partial class Module1
 
         GCHandle gch = (GCHandle) ((IntPtr) aListView);
 
-        target = (object) gch.Target;
-        lAgilentVeeUIControlsDotNetListView = (global::Agilent.Vee.UIControls.DotNetListView) target;
+        listView = (DotNetListView) gch.Target;
         try
         {
-            if (((global::System.Windows.Forms.ListBox) lAgilentVeeUIControlsDotNetListView).SelectedItems.Count != 0)
-                if (!lAgilentVeeUIControlsDotNetListView.IsMultiSelected())
+            if (listView.SelectedItems.Count != 0)
+                if (!listView.IsMultiSelected())
                 {
-                    if (((global::System.Windows.Forms.ListBox) lAgilentVeeUIControlsDotNetListView).SelectedIndex !=
-                    lAgilentVeeUIControlsDotNetListView.DefaultItemIndex)
+                    if (listView.SelectedIndex != listView.DefaultItemIndex)
                     {
                         return true;
                     }
