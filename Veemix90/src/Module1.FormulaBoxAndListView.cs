@@ -830,25 +830,18 @@ internal unsafe partial class Module1
     internal static  unsafe void* GetDotNetScpiEditBox(void** pHandle, void* parentHandle, int a, int b, int c, 
     int d, sbyte* scpiFileName)
     {
-        global::Agilent.Vee.UIControls.DotNetScpiEditBox newEditBox = null;
-        global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
-        newEditBox = null;
-        editBox = null;
-        newEditBox = new global::Agilent.Vee.UIControls.DotNetScpiEditBox((IntPtr) parentHandle, a, b, c, d);
-        editBox = newEditBox;
-        if ((object)editBox!=null)
+        DotNetScpiEditBox editBox = new DotNetScpiEditBox((IntPtr) parentHandle, a, b, c, d);
+        if (editBox != null)
             editBox.ScpiXmlFileName = new string(scpiFileName);
-        *pHandle = ((IntPtr) editBox.Handle).ToPointer();
+        *pHandle = editBox.Handle.ToPointer();
 
-        GCHandle gch = GCHandle.Alloc((object) editBox);
+        GCHandle gch = GCHandle.Alloc(editBox);
         return ((IntPtr) gch).ToPointer();
     }
 
     internal static unsafe void SetDotNetScipText(void* scpiBox, sbyte* text)
     {
         global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
-        object lAgilentVeeUIControlsDotNetScpiEditBox = null;
-        editBox = null;
 
         if (scpiBox == null)
         {
@@ -859,8 +852,7 @@ internal unsafe partial class Module1
         {
             GCHandle gch = (GCHandle) ((IntPtr) scpiBox);
 
-            lAgilentVeeUIControlsDotNetScpiEditBox = (object) gch.Target;
-            editBox = (global::Agilent.Vee.UIControls.DotNetScpiEditBox) lAgilentVeeUIControlsDotNetScpiEditBox;
+            editBox = (DotNetScpiEditBox) gch.Target;
             editBox.Text = new string(text);
             editBox.SelectedAllText();
             return;
@@ -875,8 +867,6 @@ internal unsafe partial class Module1
     internal static unsafe sbyte* GetDotNetScipText(void* scpiBox)
     {
         global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
-        object lAgilentVeeUIControlsDotNetScpiEditBox = null;
-        editBox = null;
 
         if (scpiBox == null)
         {
@@ -887,19 +877,16 @@ internal unsafe partial class Module1
         {
             GCHandle gch = (GCHandle) ((IntPtr) scpiBox);
 
-            lAgilentVeeUIControlsDotNetScpiEditBox = (object) gch.Target;
-            editBox = (global::Agilent.Vee.UIControls.DotNetScpiEditBox) lAgilentVeeUIControlsDotNetScpiEditBox;
+            editBox = (DotNetScpiEditBox) gch.Target;
             if (editBox != null)
             {
                 if (scpiEditBoxText != null)
                 {
-                    Marshal.FreeHGlobal((global::System.IntPtr)(void*) scpiEditBoxText);
+                    Marshal.FreeHGlobal((IntPtr) scpiEditBoxText);
                     scpiEditBoxText = null;
                 }
 
-                global::System.IntPtr textPtr = global::System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(
-                ((ActiproSoftware.SyntaxEditor.SyntaxEditor)editBox).Text);
-                scpiEditBoxText = (sbyte*) textPtr.ToPointer();
+                scpiEditBoxText = (sbyte*) Marshal.StringToHGlobalAnsi(editBox.Text).ToPointer();
             }
         }
         catch (Exception lSystemException)
@@ -911,24 +898,16 @@ internal unsafe partial class Module1
 
     internal static unsafe void* GetDotNetTextBox(void** pHandle, void* parentHandle, void* viewId, int a, int b, int c, int d, bool showHScrollBar, bool textOnly, bool isModal, bool ignoreInput)
     {
-        global::Agilent.Vee.UIControls.DotNetTextBox newTextBox = null;
-        global::Agilent.Vee.UIControls.DotNetTextBox textBox = null;
-        newTextBox = null;
-        textBox = null;
-        newTextBox = new global::Agilent.Vee.UIControls.DotNetTextBox((IntPtr) viewId, (IntPtr) parentHandle, a, b, c, d, showHScrollBar, textOnly, 
-        isModal, ignoreInput);
-        textBox = newTextBox;
-        *pHandle = ((IntPtr) textBox.Handle).ToPointer();
+        DotNetTextBox textBox = new DotNetTextBox((IntPtr) viewId, (IntPtr) parentHandle, a, b, c, d, showHScrollBar, textOnly, isModal, ignoreInput);
+        *pHandle = textBox.Handle.ToPointer();
 
-        GCHandle gch = GCHandle.Alloc((object) textBox);
+        GCHandle gch = GCHandle.Alloc(textBox);
         return ((IntPtr) gch).ToPointer();
     }
 
     internal static unsafe void SetDotNetWindowText(void* aTextBox, sbyte* text)
     {
         global::Agilent.Vee.UIControls.DotNetTextBox textBox = null;
-        object lAgilentVeeUIControlsDotNetTextBox = null;
-        textBox = null;
 
         if (aTextBox == null)
         {
@@ -939,21 +918,20 @@ internal unsafe partial class Module1
         {
             GCHandle gch = (GCHandle) ((IntPtr) aTextBox);
 
-            lAgilentVeeUIControlsDotNetTextBox = (object) gch.Target;
-            textBox = (global::Agilent.Vee.UIControls.DotNetTextBox) lAgilentVeeUIControlsDotNetTextBox;
+            textBox = (DotNetTextBox) gch.Target;
             if (textBox.TextOnly)
             {
-                ((global::System.Windows.Forms.RichTextBox) textBox).Text = new string(text);
+                textBox.Text = new string(text);
             }
             else
             {
                 try
                 {
-                    ((global::System.Windows.Forms.RichTextBox) textBox).Rtf = new string(text);
+                    textBox.Rtf = new string(text);
                 }
                 catch (global::System.ArgumentException lSystemArgumentException)
                 {
-                    ((global::System.Windows.Forms.RichTextBox) textBox).Text = new string(text);
+                    textBox.Text = new string(text);
                     textBox.IsOldStyle = true;
                 }
             }
