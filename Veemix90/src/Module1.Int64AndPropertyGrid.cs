@@ -17,9 +17,6 @@ internal partial class Module1
 {
 	internal unsafe static sbyte* InstrSampleXmlInfoLogicalInstrumentName(void* instrSampleXmlInfo)
 	{
-		string text;
-		InstrSampleXmlInfo instrSampleXmlInfo2;
-		IntPtr hGlobalAnsi;
 		if (instrSampleXmlInfo == null)
 		{
 			throw new ArgumentNullException("instrSampleXmlInfo");
@@ -29,19 +26,17 @@ internal partial class Module1
 		{
 			throw new ArgumentNullException("info");
 		}
-		instrSampleXmlInfo2 = (InstrSampleXmlInfo)target;
-		if (instrSampleXmlInfo2 == null)
+		InstrSampleXmlInfo info = (InstrSampleXmlInfo)target;
+		if (info == null)
 		{
 			throw new ArgumentNullException("info");
 		}
-		text = instrSampleXmlInfo2.LogicalInstrName;
+		string text = info.LogicalInstrName;
 		if (text == null || text.Length == 0)
 		{
 			throw new ArgumentNullException("info logicalInstrName null");
 		}
-		hGlobalAnsi = Marshal.StringToHGlobalAnsi(text);
-		sbyte* pointer = (sbyte*)hGlobalAnsi.ToPointer();
-		return pointer;
+		return (sbyte*)Marshal.StringToHGlobalAnsi(text).ToPointer();
 	}
 
 	internal unsafe static void ReleaseStringToHGlobalAnsiPointer(sbyte* ptr)
@@ -50,8 +45,7 @@ internal partial class Module1
 		{
 			throw new ArgumentNullException("voidPtr");
 		}
-		IntPtr ptr2 = new IntPtr((void*)ptr);
-		Marshal.FreeHGlobal(ptr2);
+		Marshal.FreeHGlobal(new IntPtr(ptr));
 	}
 
 	internal unsafe static int StrtoInt64(sbyte* str, long* result)
