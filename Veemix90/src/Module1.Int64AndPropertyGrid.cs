@@ -50,219 +50,187 @@ internal partial class Module1
 
 	internal unsafe static int StrtoInt64(sbyte* str, long* result)
 	{
-		long num = long.MaxValue;
-		long num2 = long.MinValue;
-		sbyte* ptr = (sbyte*)malloc(strlen(str) + 1u);
-		sbyte* ptr2 = str;
-		sbyte* ptr3 = ptr;
-		double num3 = 1.0;
-		if (*ptr2 == 45)
+		sbyte* copy = (sbyte*)malloc(strlen(str) + 1u);
+		sbyte* read = str;
+		sbyte* write = copy;
+		double scale = 1.0;
+		if (*read == '-')
 		{
-			*ptr3 = *ptr2;
-			ptr3++;
-			ptr2++;
+			*write = *read;
+			write++;
+			read++;
 		}
-		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		while (*read >= '0' && *read <= '9')
 		{
-			*ptr3 = *ptr2;
-			ptr3++;
-			ptr2++;
+			*write = *read;
+			write++;
+			read++;
 		}
-		if (*ptr2 == 46)
+		if (*read == '.')
 		{
-			*ptr3 = *ptr2;
-			ptr3++;
-			ptr2++;
-			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			*write = *read;
+			write++;
+			read++;
+			while (*read >= '0' && *read <= '9')
 			{
-				*ptr3 = *ptr2;
-				ptr3++;
-				ptr2++;
+				*write = *read;
+				write++;
+				read++;
 			}
 		}
-		if ((((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 69 || (((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 68)))
+		if ((('a' <= *read && *read <= 'z') ? *read - 'a' + 'A' : *read) == 'E' || (('a' <= *read && *read <= 'z') ? *read - 'a' + 'A' : *read) == 'D')
 		{
-			*ptr3 = *ptr2;
-			ptr3++;
-			ptr2++;
-			switch ((int)(*ptr2))
+			*write = *read;
+			write++;
+			read++;
+			switch ((int)*read)
 			{
-			case 45:
-			case 43:
-				*ptr3 = *ptr2;
-				ptr3++;
-				ptr2++;
+			case '-':
+			case '+':
+				*write = *read;
+				write++;
+				read++;
 				break;
 			}
-			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			while (*read >= '0' && *read <= '9')
 			{
-				*ptr3 = *ptr2;
-				ptr3++;
-				ptr2++;
+				*write = *read;
+				write++;
+				read++;
 			}
 		}
 		else
 		{
-			switch ((int)(*ptr2) - 71)
+			switch ((int)*read)
 			{
-			case 0:
-				num3 = 1000000000.0;
+			case 'G':
+				scale = 1000000000.0;
 				break;
-			case 4:
-				num3 = 1000.0;
+			case 'K':
+				scale = 1000.0;
 				break;
-			case 6:
-				num3 = 1000000.0;
+			case 'M':
+				scale = 1000000.0;
 				break;
-			case 9:
-				num3 = 1E+15;
+			case 'P':
+				scale = 1E+15;
 				break;
-			case 13:
-				num3 = 1E+12;
+			case 'T':
+				scale = 1E+12;
 				break;
-			case 17:
-				num3 = 1E+18;
+			case 'X':
+				scale = 1E+18;
 				break;
-			case 18:
-				num3 = 1E+24;
+			case 'Y':
+				scale = 1E+24;
 				break;
-			case 19:
-				num3 = 1E+21;
+			case 'Z':
+				scale = 1E+21;
 				break;
-			case 26:
-				num3 = 1E-18;
+			case 'a':
+				scale = 1E-18;
 				break;
-			case 31:
-				num3 = 1E-15;
+			case 'f':
+				scale = 1E-15;
 				break;
-			case 36:
-				num3 = 1000.0;
+			case 'k':
+				scale = 1000.0;
 				break;
-			case 38:
-				num3 = 0.001;
+			case 'm':
+				scale = 0.001;
 				break;
-			case 39:
-				num3 = 1E-09;
+			case 'n':
+				scale = 1E-09;
 				break;
-			case 41:
-				num3 = 1E-12;
+			case 'p':
+				scale = 1E-12;
 				break;
-			case 46:
-				num3 = 1E-06;
+			case 'u':
+				scale = 1E-06;
 				break;
-			case 50:
-				num3 = 1E-24;
+			case 'y':
+				scale = 1E-24;
 				break;
-			case 51:
-				num3 = 1E-21;
+			case 'z':
+				scale = 1E-21;
 				break;
 			}
 		}
-		*ptr3 = 0;
-		string text = new string(ptr);
-		bool flag = true;
+		*write = 0;
+		string text = new string(copy);
+		bool ok = true;
 		decimal value = default(decimal);
-		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out value);
-		decimal other = Convert.ToDecimal(num3);
-		value = value * other;
-		if (!flag2)
+		bool parsed = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out value);
+		value = value * Convert.ToDecimal(scale);
+		if (!parsed)
 		{
-			flag = false;
+			ok = false;
 		}
 		else
 		{
-			decimal d = num;
-			decimal d2 = num2;
-			if (value > d || value < d2)
+			if (value > long.MaxValue || value < long.MinValue)
 			{
-				flag = false;
+				ok = false;
 			}
 			else
 			{
 				*result = Convert.ToInt64(value);
 			}
 		}
-		free(ptr);
-		int result3;
-		if (flag)
-		{
-			result3 = 1;
-		}
-		else
-		{
-			result3 = 0;
-		}
-		return result3;
+		free(copy);
+		return ok ? 1 : 0;
 	}
 
 	internal unsafe static int StrtoInt64_B(sbyte* str, long* result)
 	{
-		bool flag = true;
-		sbyte* ptr = (sbyte*)malloc(strlen(str) + 1u);
-		sbyte* ptr2 = str;
-		sbyte* ptr3 = ptr;
-		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		bool ok = true;
+		sbyte* copy = (sbyte*)malloc(strlen(str) + 1u);
+		sbyte* read = str;
+		sbyte* write = copy;
+		while (*read >= '0' && *read <= '9')
 		{
-			*ptr3 = *ptr2;
-			ptr3++;
-			ptr2++;
+			*write = *read;
+			write++;
+			read++;
 		}
-		*ptr3 = 0;
-		string value = new string(ptr);
+		*write = 0;
+		string value = new string(copy);
 		try
 		{
 			*result = Convert.ToInt64(value, 2);
 		}
 		catch (Exception)
 		{
-			flag = false;
+			ok = false;
 		}
-		free(ptr);
-		int result2;
-		if (flag)
-		{
-			result2 = 1;
-		}
-		else
-		{
-			result2 = 0;
-		}
-		return result2;
+		free(copy);
+		return ok ? 1 : 0;
 	}
 
 	internal unsafe static int StrtoInt64_Q(sbyte* str, long* result)
 	{
-		bool flag = true;
-		sbyte* ptr = (sbyte*)malloc(strlen(str) + 1u);
-		sbyte* ptr2 = str;
-		sbyte* ptr3 = ptr;
-		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		bool ok = true;
+		sbyte* copy = (sbyte*)malloc(strlen(str) + 1u);
+		sbyte* read = str;
+		sbyte* write = copy;
+		while (*read >= '0' && *read <= '9')
 		{
-			*ptr3 = *ptr2;
-			ptr3++;
-			ptr2++;
+			*write = *read;
+			write++;
+			read++;
 		}
-		*ptr3 = 0;
-		string value = new string(ptr);
+		*write = 0;
+		string value = new string(copy);
 		try
 		{
 			*result = Convert.ToInt64(value, 8);
 		}
 		catch (Exception)
 		{
-			flag = false;
+			ok = false;
 		}
-		free(ptr);
-		int result2;
-		if (flag)
-		{
-			result2 = 1;
-		}
-		else
-		{
-			result2 = 0;
-		}
-		return result2;
+		free(copy);
+		return ok ? 1 : 0;
 	}
 
 	internal unsafe static int SC_StrtoInt64(sbyte* ptr, sbyte** next, long* value, int* len)
