@@ -235,123 +235,94 @@ internal partial class Module1
 
 	internal unsafe static int SC_StrtoInt64(sbyte* ptr, sbyte** next, long* value, int* len)
 	{
-		long num = long.MaxValue;
-		long num2 = long.MinValue;
-		sbyte* ptr2 = ptr;
-		sbyte* ptr3 = ptr2 + 99;
-		sbyte num3 = 0;
+		sbyte* p = ptr;
+		sbyte* last = p + 99;
 		int result = 1;
 		*value = 0L;
-		*next = ptr2;
-		while (*ptr2 != 0 && *ptr2 <= 32)
+		*next = p;
+		while (*p != 0 && *p <= ' ')
 		{
-			sbyte* ptr4 = ptr2;
-			sbyte* ptr5 = ptr3;
-			ptr2++;
-			if (ptr4 > ptr5)
+			if (p++ > last)
 			{
 				return result;
 			}
 		}
-		if (*ptr2 == 43 || *ptr2 == 45)
+		if (*p == '+' || *p == '-')
 		{
-			sbyte* ptr6 = ptr2;
-			sbyte* ptr7 = ptr3;
-			ptr2++;
-			if (ptr6 > ptr7)
+			if (p++ > last)
 			{
 				return result;
 			}
 		}
-		while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+		while (*p >= '0' && *p <= '9')
 		{
-			sbyte* ptr8 = ptr2;
-			sbyte* ptr9 = ptr3;
-			ptr2++;
-			if (ptr8 > ptr9)
+			if (p++ > last)
 			{
 				return result;
 			}
 		}
-		if (*ptr2 == 46)
+		if (*p == '.')
 		{
-			sbyte* ptr10 = ptr2;
-			sbyte* ptr11 = ptr3;
-			ptr2++;
-			if (ptr10 > ptr11)
+			if (p++ > last)
 			{
 				return result;
 			}
-			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			while (*p >= '0' && *p <= '9')
 			{
-				sbyte* ptr12 = ptr2;
-				sbyte* ptr13 = ptr3;
-				ptr2++;
-				if (ptr12 > ptr13)
+				if (p++ > last)
 				{
 					return result;
 				}
 			}
 		}
-		if ((((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 68 || (((97 <= (int)(*ptr2) && (int)(*ptr2) <= 122) ? (((int)(*ptr2) - 97) + 65) : ((int)(*ptr2))) == 69)))
+		if ((('a' <= *p && *p <= 'z') ? *p - 'a' + 'A' : *p) == 'D' || (('a' <= *p && *p <= 'z') ? *p - 'a' + 'A' : *p) == 'E')
 		{
-			sbyte* ptr14 = ptr2;
-			sbyte* ptr15 = ptr3;
-			ptr2++;
-			if (ptr14 > ptr15)
+			if (p++ > last)
 			{
 				return result;
 			}
-			if (*ptr2 == 45 || *ptr2 == 43)
+			if (*p == '-' || *p == '+')
 			{
-				sbyte* ptr16 = ptr2;
-				sbyte* ptr17 = ptr3;
-				ptr2++;
-				if (ptr16 > ptr17)
+				if (p++ > last)
 				{
 					return result;
 				}
 			}
-			while ((int)(*ptr2) >= 48 && (int)(*ptr2) <= 57)
+			while (*p >= '0' && *p <= '9')
 			{
-				sbyte* ptr18 = ptr2;
-				sbyte* ptr19 = ptr3;
-				ptr2++;
-				if (ptr18 > ptr19)
+				if (p++ > last)
 				{
 					return result;
 				}
 			}
 		}
-		*next = ptr2;
-		num3 = *ptr2;
-		*ptr2 = 0;
+		*next = p;
+		sbyte saved = *p;
+		*p = 0;
 		*len = (int)strlen(ptr);
-		sbyte* ptr20 = (sbyte*)malloc((uint)(*len + 1));
-		memcpy(ptr20, ptr, (uint)(*len));
-		ptr20[*len] = 0;
-		string text = new string(ptr20);
-		decimal value2 = default(decimal);
-		bool flag2 = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out value2);
-		if (!flag2)
+		sbyte* copy = (sbyte*)malloc((uint)(*len + 1));
+		memcpy(copy, ptr, (uint)(*len));
+		copy[*len] = 0;
+		string text = new string(copy);
+		decimal number = default(decimal);
+		bool parsed = decimal.TryParse(text, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowTrailingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out number);
+		if (!parsed)
 		{
 			result = 0;
 		}
 		else
 		{
-			decimal d = num;
-			decimal d2 = num2;
-			if (value2 > d || value2 < d2)
+			if (number > long.MaxValue || number < long.MinValue)
 			{
 				result = 0;
 			}
 			else
 			{
-				*value = Convert.ToInt64(value2);
+				*value = Convert.ToInt64(number);
 			}
 		}
-		*ptr2 = num3;
-		free(ptr20);
+		*p = saved;
+		free(copy);
 		return result;
 	}
 
