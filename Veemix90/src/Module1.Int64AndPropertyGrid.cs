@@ -328,16 +328,12 @@ internal partial class Module1
 
 	internal static double ReduceAngle(long a64)
 	{
-		int num = 2;
-		decimal d = decimal.Parse("3.1415926535897932384626433832795", CultureInfo.InvariantCulture);
-		decimal d2 = ((decimal)num) * d;
-		decimal num2 = Convert.ToDecimal(a64);
-		decimal result2 = num2 / d2;
-		long num3 = Convert.ToInt64(result2);
-		decimal result3 = (decimal)num3;
-		decimal result4 = result2 - result3;
-		result4 = d2 * result4;
-		return Convert.ToDouble(result4);
+		decimal pi = decimal.Parse("3.1415926535897932384626433832795", CultureInfo.InvariantCulture);
+		decimal twoPi = 2 * pi;
+		decimal turns = Convert.ToDecimal(a64) / twoPi;
+		long wholeTurns = Convert.ToInt64(turns);
+		decimal fraction = turns - wholeTurns;
+		return Convert.ToDouble(twoPi * fraction);
 	}
 
 	internal static double Int64Sin(long a64)
@@ -410,13 +406,12 @@ internal partial class Module1
 		double result;
 		if (a64 > 4294967296L)
 		{
-			decimal value = a64;
-			result = Math.Log(2.0) + LogLargeDecimal(value);
+			result = Math.Log(2.0) + LogLargeDecimal(a64);
 		}
 		else
 		{
-			double num = (double)a64;
-			result = Math.Log(num + Math.Sqrt(num - 1.0) * Math.Sqrt(num + 1.0));
+			double x = a64;
+			result = Math.Log(x + Math.Sqrt(x - 1.0) * Math.Sqrt(x + 1.0));
 		}
 		return result;
 	}
@@ -453,17 +448,14 @@ internal partial class Module1
 
 	internal unsafe static int Int64SumFunc(long* arrayData, long* arraySum, int arrayLength)
 	{
-		long num = long.MaxValue;
-		long num2 = long.MinValue;
 		decimal d = 0;
 		for (int i = 0; i < arrayLength; i++)
 		{
-			decimal d2 = Convert.ToDecimal(*arrayData);
-			d += d2;
+			d += Convert.ToDecimal(*arrayData);
 			arrayData++;
 		}
 		int result;
-		if (d > num || d < num2)
+		if (d > long.MaxValue || d < long.MinValue)
 		{
 			result = 0;
 		}
