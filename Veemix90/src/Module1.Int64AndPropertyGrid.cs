@@ -366,37 +366,34 @@ internal partial class Module1
 		double result;
 		if (a64 == long.MinValue)
 		{
-			decimal value = a64;
-			decimal num2 = -value;
-			result = -(Math.Log(2.0) + LogLargeDecimal(num2));
+			result = -(Math.Log(2.0) + LogLargeDecimal(-(decimal)a64));
 		}
 		else
 		{
-			long num3;
-			double num4;
+			long magnitude;
+			double asinh;
 			if (a64 < 0)
 			{
-				num3 = -a64;
+				magnitude = -a64;
 			}
 			else
 			{
-				num3 = a64;
+				magnitude = a64;
 			}
-			if (num3 > 3037000499L)
+			if (magnitude > 3037000499L)
 			{
-				decimal value2 = (decimal)num3;
-				num4 = Math.Log(2.0) + LogLargeDecimal(value2);
+				asinh = Math.Log(2.0) + LogLargeDecimal(magnitude);
 			}
 			else
 			{
-				double d = Math.Sqrt((double)(num3 * num3 + 1L));
-				num4 = Math.Log((double)num3 + d);
+				double d = Math.Sqrt((double)(magnitude * magnitude + 1L));
+				asinh = Math.Log((double)magnitude + d);
 			}
 			if (a64 < 0)
 			{
-				num4 = -num4;
+				asinh = -asinh;
 			}
-			result = num4;
+			result = asinh;
 		}
 		return result;
 	}
@@ -469,27 +466,21 @@ internal partial class Module1
 
 	internal unsafe static int Int64MathFunc(int aFunc, long source, long operand, long* target)
 	{
-		long num = long.MaxValue;
-		long num2 = long.MinValue;
 		decimal d = default(decimal);
 		bool result = true;
-		int num3 = aFunc;
-		if (num3 == 100)
+		if (aFunc == 100)
 		{
-			decimal other3 = Convert.ToDecimal(operand);
-			d = Convert.ToDecimal(source) + other3;
+			d = Convert.ToDecimal(source) + Convert.ToDecimal(operand);
 		}
-		else if (num3 == 101)
+		else if (aFunc == 101)
 		{
-			decimal other2 = Convert.ToDecimal(operand);
-			d = Convert.ToDecimal(source) - other2;
+			d = Convert.ToDecimal(source) - Convert.ToDecimal(operand);
 		}
-		else if (num3 == 102)
+		else if (aFunc == 102)
 		{
 			try
 			{
-				decimal other = Convert.ToDecimal(operand);
-				d = Convert.ToDecimal(source) * other;
+				d = Convert.ToDecimal(source) * Convert.ToDecimal(operand);
 			}
 			catch (Exception)
 			{
@@ -502,9 +493,7 @@ internal partial class Module1
 		}
 		if (result)
 		{
-			decimal value = num;
-			decimal value2 = num2;
-			if (d > value || d < value2)
+			if (d > long.MaxValue || d < long.MinValue)
 			{
 				result = false;
 			}
@@ -639,8 +628,7 @@ internal partial class Module1
 			object[] array = new object[numMultiObjects];
 			for (int i = 0; i < numMultiObjects; i++)
 			{
-				object target2 = ((GCHandle)(IntPtr)proxyPropertyClasses[i]).Target;
-				array[i] = target2;
+				array[i] = ((GCHandle)(IntPtr)proxyPropertyClasses[i]).Target;
 			}
 			((PropertyGrid)target).SelectedObjects = array;
 		}
