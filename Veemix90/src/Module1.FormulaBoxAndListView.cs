@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
@@ -19,7 +20,7 @@ internal unsafe partial class Module1
         {
             return ((DotNetFormulaBox) gch.Target).CanRedo;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return false;
@@ -38,7 +39,7 @@ internal unsafe partial class Module1
         {
             ((DotNetFormulaBox) gch.Target).Undo();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -55,14 +56,14 @@ internal unsafe partial class Module1
         {
             ((DotNetFormulaBox) gch.Target).Redo();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
 
     internal static unsafe void SetDotNetFormulaReadonly(void* aTextBox, bool readOnly, int r, int g, int b, int rText, int gText, int bText)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -78,7 +79,7 @@ internal unsafe partial class Module1
             formulaBox.BackColor = System.Drawing.Color.FromArgb(r, g, b);
             formulaBox.ForeColor = System.Drawing.Color.FromArgb(rText, gText, bText);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -99,14 +100,14 @@ internal unsafe partial class Module1
             else
                 ((DotNetFormulaBox) gch.Target).ScrollBarType = ScrollBarType.Vertical;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
 
     internal static unsafe void ShowDotNetFormulaMatchingBrackets(void* aTextBox, bool bMatchingBrackets)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -120,7 +121,7 @@ internal unsafe partial class Module1
             formulaBox = (DotNetFormulaBox) gch.Target;
             formulaBox.BracketHighlightingVisible = bMatchingBrackets;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -136,10 +137,10 @@ internal unsafe partial class Module1
     {
         ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem item;
         int index;
-        global::System.Collections.Generic.SortedDictionary<String, ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem> items = null;
+        SortedDictionary<String, IntelliPromptMemberListItem> items = null;
         string description = null;
 
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
         IntelliPromptMemberListItem existing = null;
         IntelliPromptMemberListItem[] itemArray = null;
 
@@ -153,21 +154,21 @@ internal unsafe partial class Module1
         try
         {
             formulaBox = (DotNetFormulaBox) gch.Target;
-            items = new global::System.Collections.Generic.SortedDictionary<String, ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem>(StringComparer.CurrentCultureIgnoreCase);
+            items = new SortedDictionary<String, IntelliPromptMemberListItem>(StringComparer.CurrentCultureIgnoreCase);
             for (index = 0; index < memberListPoolSize; index++)
             {
-                description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(memberListPool[index].pszDescription));
+                description = IntelliPrompt.EscapeMarkupText(new string(memberListPool[index].pszDescription));
 
                 if (memberListPool[index].pszInsertText != null)
                     item = new IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description, new string(memberListPool[index].pszInsertText), null);
                 else
-                    item = new global::ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description);
+                    item = new IntelliPromptMemberListItem(new string(memberListPool[index].pszText), memberListPool[index].imageIndex, description);
 
                 try
                 {
                     items.Add(item.Text, item);
                 }
-                catch (global::System.ArgumentException lSystemArgumentException)
+                catch (ArgumentException)
                 {
                     existing = items[item.Text];
                     if (item.ImageIndex == 4 || item.ImageIndex == 5)
@@ -185,7 +186,7 @@ internal unsafe partial class Module1
 
             formulaBox.IntelliPrompt.MemberList.AddRange(itemArray);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
 
@@ -196,7 +197,7 @@ internal unsafe partial class Module1
 
     internal static unsafe void AddIntelliPromptInfoTip(void* aTextBox, sbyte* itemDesc)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
         string description = null;
 
         if (aTextBox == null || itemDesc == null)
@@ -209,17 +210,17 @@ internal unsafe partial class Module1
         try
         {
             formulaBox = (DotNetFormulaBox) gch.Target;
-            description = global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(itemDesc));
+            description = IntelliPrompt.EscapeMarkupText(new string(itemDesc));
             formulaBox.IntelliPrompt.ParameterInfo.Info.Add(description);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
 
     internal static  void HideDotNetFormulaErrorTips(void* aTextBox)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -237,14 +238,14 @@ internal unsafe partial class Module1
                 formulaBox.Document.LineIndicators.Clear();
             }
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
 
     internal static unsafe void HideDotNetFormulaIntelliWindows(void* aTextBox)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -259,14 +260,14 @@ internal unsafe partial class Module1
             formulaBox.IntelliPrompt.ParameterInfo.Hide();
             formulaBox.IntelliPrompt.MemberList.Abort();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
 
     internal static unsafe void AddIntelliPromptEquationHead(void* aTextBox, sbyte* head)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -280,14 +281,14 @@ internal unsafe partial class Module1
             formulaBox = (DotNetFormulaBox) gch.Target;
             formulaBox.SelectedView.InsertSurroundingText(new string(head), string.Empty);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
 
     internal static unsafe void AddIntelliPromptMemberItemDescription(void* aTextBox, sbyte* itemDesc)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
 
         if (aTextBox == null || itemDesc == null)
         {
@@ -300,16 +301,16 @@ internal unsafe partial class Module1
         {
             formulaBox = (DotNetFormulaBox) gch.Target;
             formulaBox.IntelliPrompt.MemberList.SelectedItem.Description =
-            global::ActiproSoftware.SyntaxEditor.IntelliPrompt.EscapeMarkupText(new string(itemDesc));
+            IntelliPrompt.EscapeMarkupText(new string(itemDesc));
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
 
     internal static  void ReleaseActiporResource(void* aTextBox)
     {
-        global::Agilent.Vee.UIControls.DotNetFormulaBox formulaBox = null;
+        DotNetFormulaBox formulaBox = null;
 
         if (aTextBox == null)
         {
@@ -329,7 +330,7 @@ internal unsafe partial class Module1
             }
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
 
@@ -359,7 +360,7 @@ internal unsafe partial class Module1
         {
             return ((DotNetListView) gch.Target).RenderToBitmap().GetHbitmap().ToPointer();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return null;
@@ -382,7 +383,7 @@ internal unsafe partial class Module1
             }
             return -1;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return -1;
@@ -400,7 +401,7 @@ internal unsafe partial class Module1
         {
             return ((DotNetListView) gch.Target).Items.Count;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return -1;
@@ -419,7 +420,7 @@ internal unsafe partial class Module1
         {
             return ((DotNetListView) gch.Target).SelectedItems.Count;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return -1;
@@ -427,7 +428,7 @@ internal unsafe partial class Module1
 
     internal static  void HighlightItemAtLine(void* aListView, int index)
     {
-        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -441,7 +442,7 @@ internal unsafe partial class Module1
             listView = (DotNetListView) gch.Target;
             listView.HighlightAtLine(index);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -459,7 +460,7 @@ internal unsafe partial class Module1
         {
             ((DotNetListView) gch.Target).MoveToTopLine();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -477,7 +478,7 @@ internal unsafe partial class Module1
         {
             ((DotNetListView) gch.Target).MoveToNextLine();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -495,7 +496,7 @@ internal unsafe partial class Module1
         {
             ((DotNetListView) gch.Target).MoveToPreLine();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -516,7 +517,7 @@ internal unsafe partial class Module1
         {
             ((DotNetListView) gch.Target).InsertItemAtPos(lineNum, itemText);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -534,7 +535,7 @@ internal unsafe partial class Module1
         {
             ((DotNetListView) gch.Target).DeleteItemAtIndex(lineNum);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -555,7 +556,7 @@ internal unsafe partial class Module1
             itemText = new string(content);
             ((DotNetListView) gch.Target).EditItemContent(lineNum, itemText);
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
     }
@@ -573,7 +574,7 @@ internal unsafe partial class Module1
         {
             return MarshalAndCopyStringToAnsi(((DotNetListView) gch.Target).GetItemTextAt(aPos));
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return null;
@@ -592,7 +593,7 @@ internal unsafe partial class Module1
         {
             return ((DotNetListView) gch.Target).LastHighlightItem;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return -1;
@@ -628,7 +629,7 @@ internal unsafe partial class Module1
             indexArray[count] = -1;
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return;
@@ -637,7 +638,7 @@ internal unsafe partial class Module1
     internal static unsafe void SetDotNetListViewReadonly (void* aListView, bool readOnly)
 
     {
-        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -655,7 +656,7 @@ internal unsafe partial class Module1
             listView.Invalidate();
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return;
@@ -664,7 +665,7 @@ internal unsafe partial class Module1
     internal static  void SetDotNetListViewColors(void* aListView, int backColorIdx, int foreColorIdx, int 
     hlBackColorIdx, int hlForeColorIdx, int runBackColorIdx, int runForeColorIdx)
     {
-        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -680,7 +681,7 @@ internal unsafe partial class Module1
             runForeColorIdx);
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return;
@@ -688,7 +689,7 @@ internal unsafe partial class Module1
 
     internal static  void SetFocusToDotNetListView(void* aListView)
     {
-        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -703,7 +704,7 @@ internal unsafe partial class Module1
             listView.SetFocusToSelf();
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return;
@@ -725,7 +726,7 @@ internal unsafe partial class Module1
         {
             return listView.IsMultiSelected();
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return false;
@@ -733,7 +734,7 @@ internal unsafe partial class Module1
 
     internal static  void RefreshDotNetListView(void* aListView)
     {
-        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -748,7 +749,7 @@ internal unsafe partial class Module1
             listView.Refresh();
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return;
@@ -756,7 +757,7 @@ internal unsafe partial class Module1
 
     internal static  void SetDotNetListViewDrawMode(void* aListView, int drawMode)
     {
-        global::Agilent.Vee.UIControls.DotNetListView listView = null;
+        DotNetListView listView = null;
 
         if (aListView == null)
         {
@@ -782,7 +783,7 @@ internal unsafe partial class Module1
             listView.Invalidate();
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
         return;
@@ -820,7 +821,7 @@ internal unsafe partial class Module1
                 return false;
             }
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
 
@@ -841,7 +842,7 @@ internal unsafe partial class Module1
 
     internal static unsafe void SetDotNetScipText(void* scpiBox, sbyte* text)
     {
-        global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
+        DotNetScpiEditBox editBox = null;
 
         if (scpiBox == null)
         {
@@ -857,7 +858,7 @@ internal unsafe partial class Module1
             editBox.SelectedAllText();
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
 
@@ -866,7 +867,7 @@ internal unsafe partial class Module1
 
     internal static unsafe sbyte* GetDotNetScipText(void* scpiBox)
     {
-        global::Agilent.Vee.UIControls.DotNetScpiEditBox editBox = null;
+        DotNetScpiEditBox editBox = null;
 
         if (scpiBox == null)
         {
@@ -889,7 +890,7 @@ internal unsafe partial class Module1
                 scpiEditBoxText = (sbyte*) Marshal.StringToHGlobalAnsi(editBox.Text).ToPointer();
             }
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
 
@@ -907,7 +908,7 @@ internal unsafe partial class Module1
 
     internal static unsafe void SetDotNetWindowText(void* aTextBox, sbyte* text)
     {
-        global::Agilent.Vee.UIControls.DotNetTextBox textBox = null;
+        DotNetTextBox textBox = null;
 
         if (aTextBox == null)
         {
@@ -929,7 +930,7 @@ internal unsafe partial class Module1
                 {
                     textBox.Rtf = new string(text);
                 }
-                catch (global::System.ArgumentException lSystemArgumentException)
+                catch (ArgumentException)
                 {
                     textBox.Text = new string(text);
                     textBox.IsOldStyle = true;
@@ -938,7 +939,7 @@ internal unsafe partial class Module1
 
             return;
         }
-        catch (Exception lSystemException)
+        catch (Exception)
         {
         }
 
