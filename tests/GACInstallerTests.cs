@@ -58,6 +58,8 @@ public class GACInstallerTests
         string output;
         Assert.Equal(255, Run("mono", "\"" + Installer + "\" /no/such/MWArray.dll", out output));
         Assert.Contains("*** Error: MWArray assembly not found.", output);
+        Assert.Equal(255, Run("mono", "\"" + Installer + "\"", out output));
+        Assert.Contains("*** Error: no MWArray assembly path given.", output);
 
         string notAnAssembly = Path.GetTempFileName();
         try

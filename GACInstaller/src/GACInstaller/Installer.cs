@@ -37,6 +37,11 @@ namespace GACInstaller
 					System.Environment.Exit(ErrorLevel);
 				}
 			}
+			else
+			{
+				System.Console.WriteLine("*** Error: no MWArray assembly path given.\n");
+				System.Environment.Exit(ErrorLevel);
+			}
 		}
 	}
 }
