@@ -330,7 +330,11 @@ public unsafe class ControlTests
             ticker.Raise(9);
             Assert.Equal(3, e.Calls.Count);
             Assert.True(e.Disposed && !e.Connected);
-            Module1.ReleaseWWGCHandlePointer(sink);
+            WeakReference deleted = new WeakReference(e);
+            e = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(deleted.IsAlive);
             Assert.Throws<ArgumentNullException>(() => Module1.dotNetEventConnect(null));
             Assert.Throws<ArgumentNullException>(() => Module1.dotNetEventDisconnect(null, null));
             Assert.Throws<ArgumentNullException>(() => Module1.dotNetEventAddEventHandlers(null, null, 0, null));

@@ -667,6 +667,7 @@ internal static unsafe void dotNetEventDelete(void* pEventSink)
 
     GCHandle gch = (GCHandle)(IntPtr)pEventSink;
     ptr = gch.Target;
+    gch.Free();
 	eventSinkTemp = (DotNetEvent)ptr;
 
 	eventSink = eventSinkTemp as IDisposable;
