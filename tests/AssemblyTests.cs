@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -154,6 +155,14 @@ public unsafe class AssemblyTests
         using (Native n = new Native())
         {
             Assert.True(Module1.isManaged(file));
+            // A 64-bit (PE32+) assembly from mcs, without the import address table that such an assembly need not have.
+            string x64 = Path.Combine(dir, "X64.dll");
+            File.WriteAllText(x64 + ".cs", "public class X64 { }");
+            Process.Start("mcs", "-target:library -platform:x64 -out:\"" + x64 + "\" \"" + x64 + ".cs\"").WaitForExit();
+            byte[] image = File.ReadAllBytes(x64);
+            Array.Clear(image, BitConverter.ToInt32(image, 60) + 24 + 208, 8);
+            File.WriteAllBytes(x64, image);
+            Assert.True(Module1.isManaged(x64));
             // An app base without vee2net: the query domain finds it through Vee2NetWrapper.IntializeVeeResolver.
             Module1.Vee2NetWrapperSetAppBaseDir(n.Str(appBase));
             tagASSEMBLYINFO* info = Module1.getnLoadBasicAssemblyInfoFromFile(n.Str(file));

@@ -190,6 +190,7 @@ internal partial class Module1
 
         sbyte *pszSignature = stringForAssemblyMember(pAssemblyTypeInfo, pAssemblyBI, true);
         String strDisplayed = acStringToBeDisplayed + new string(pszSignature);
+        free(pszSignature);
 		tagBROWSEKIND bi = pAssemblyBI->bi;
         if (isProperty)
         {
@@ -558,7 +559,7 @@ internal partial class Module1
 		// header.
 
 		// Next comes the BOOTSTRAP header.  Within this is at far in as 96 bytes
-		// (from the start of this head) is the Data Directory descriptors.
+		// (from the start of this head; 112 in a PE32+ one) is the Data Directory descriptors.
 
 		// ALERT: The following assumes the file is indeed a .NET assembly.
 		// As our last saving grace here.  IE., if the Data Directory slot
@@ -567,6 +568,8 @@ internal partial class Module1
 		// assembly.
 
 		headerOffset = peOffset + 24; 
+		if ((fileContents[headerOffset + 1] << 8 | fileContents[headerOffset]) == 0x20B) // PE32+
+			headerOffset += 16;
 
 		Int32 rva;
 		quitPoint = headerOffset + 216;
@@ -669,6 +672,7 @@ internal partial class Module1
 		catch (Exception e)
 		{
 			exceptionLastCaught = e;
+			AppDomain.Unload(appDomain);
 			return null;
 		}
 
