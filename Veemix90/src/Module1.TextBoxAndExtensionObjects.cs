@@ -183,6 +183,10 @@ partial class Module1
             {
                 VeerunNativeMethods.reportCaution(e_msg);
             }
+            if (sr != null)
+            {
+                sr.Close();
+            }
             return;
         }
 
@@ -407,6 +411,8 @@ partial class Module1
 
         RTF = textBox.Rtf;
         *pRTF = MarshalAndCopyStringToAnsi(RTF);
+        textBox.Dispose();
+        font.Dispose();
     }
 
     internal unsafe static void excptnSendErrorReport(sbyte* pathToMinidump, sbyte* pathToCallStackMinidump, sbyte* errorInfo)
