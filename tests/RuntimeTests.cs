@@ -2,11 +2,13 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Agilent.Vee.Diagnostics.ErrorReporting;
 using Agilent.Vee.Ide;
 using Agilent.Vee.ProcessStatistics;
+using Agilent.Vee.VeerunInterop;
 using Xunit;
 
 public unsafe class RuntimeTests
@@ -92,6 +94,7 @@ public unsafe class RuntimeTests
             void* nameless = Module1.InstrSampleFinderXmlFileInfoForIdn(finder, n.Str("x,y"), null);
             Assert.Throws<ArgumentNullException>(() => Module1.InstrSampleXmlInfoLogicalInstrumentName(nameless));
             Module1.LoadInstrumentSample(nameless, n.Str(""), n.Str(examples), n.Str(programs));
+            Assert.Contains("gone.vee", VeerunNativeMethods.Reports.Last().Title);
             Assert.True(Module1.InstrSampleFinderXmlFileInfoForIdn(finder, n.Str("Agilent,Other,1,1"), null) == null);
             Assert.True(Module1.InstrSampleFinderXmlFileInfoForIdn(finder, n.Str("Agilent"), null) == null);
             Assert.True(Module1.InstrSampleFinderXmlFileInfoForIdn(null, n.Str("x,y"), null) == null);

@@ -436,6 +436,7 @@ unsafe static partial class Module1
             System.Drawing.Image image = ((System.Drawing.Image)(IdeResourcesInterop.GetBitmapResourceByName(new string(imageName), false)));
             System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(image);
             System.IntPtr hobject = bitmap.GetHbitmap();
+            bitmap.Dispose();
             return hobject.ToPointer();
         }
         else
@@ -731,6 +732,7 @@ unsafe static partial class Module1
                 {
                     exceptionObj = e;
                     exceptionMessage = exceptionObj.Message;
+                    Agilent.Vee.VeerunInterop.VeerunNativeMethods.reportCaution(exceptionMessage);
                 }
             }
         }
