@@ -182,7 +182,7 @@ public unsafe class DialogTests
     public void TraceEditorShowsTheTraceOfTheDisplay()
     {
         var editor = ShownModally<DotNetXyTraceEditor>(() => Module1.ShowTraceEditor((void*)0x31, (void*)0x32));
-        Assert.Equal(((IntPtr)0x31, (IntPtr)0x32), (editor.Trace, editor.XyDisplay));
+        Assert.Equal(((IntPtr)0x31, (IntPtr)0x32, true), (editor.Trace, editor.XyDisplay, editor.IsDisposed));
         Assert.Null(ShownModally<DotNetXyTraceEditor>(() => Module1.ShowTraceEditor(null, (void*)0x32)));
     }
 }

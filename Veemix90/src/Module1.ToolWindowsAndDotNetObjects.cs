@@ -483,6 +483,7 @@ partial class Module1
 		teditor = new DotNetXyTraceEditor((IntPtr) aTrace, xydisplay);
 		teditor.StartPosition = FormStartPosition.CenterParent;
 		teditor.ShowDialog();
+		teditor.Dispose();
 	}
 	#endregion
 
@@ -875,7 +876,8 @@ partial class Module1
 		}
 		catch (Exception)
 		{
-			// Do nothing. Move on.
+			// Not a control: release the unused font and move on.
+			fnWindow.Dispose();
 		}
 	}
 
